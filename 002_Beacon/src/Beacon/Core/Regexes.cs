@@ -1,0 +1,9 @@
+using System.Text.RegularExpressions;
+
+namespace Beacon.Core;
+
+public partial class Regexes
+{
+    [GeneratedRegex("""\b(?:i|i'm|im|i've|ive|me|mine|we|we're|our|ours)\b|\bmy\s+(?:(?:[\p{L}][\p{L}'-]*\s+){0,2})?(?:name|job|work|school|college|major|degree|birthday|bday|anniversary|favorite|favourite|goal|project|interview|exam|appointment|trip|vacation|flight|wedding|graduation|hometown|home|car|dog|cat|pet|pup|puppy|kitten|hamster|bird|rabbit|bunny)\b|\bmy\s+(?:[\p{L}][\p{L}'-]*\s+){1,4}(?:begins?|starts?|happens?)\b|\bmy\s+(?:(?:best|closest|oldest|longest|childhood|main|only|youngest|new)\s+)?(?:friend|bestie|buddy|mate|roommate|housemate|caregiver|carer|partner|sibling|relative)\b|\b(?:married|engaged)\s+to\b|\bmy\s+(?!(?:mom|mum|dad|mother|father|sister|brother|wife|husband|partner|girlfriend|boyfriend|son|daughter|kid|kids|child|children|baby|family|friend|bestie|buddy|mate|roommate|housemate|fiance|fiancee|nephew|niece|cousin|grandma|grandpa|grandmother|grandfather|caregiver|carer|neighbor|neighbour|landlord|tenant|boss|coworker|coworkers|colleague|colleagues|dog|cat|pet|pup|puppy|kitten|hamster|bird|rabbit|bunny)\b)(?:[\p{L}][\p{L}'-]*\s+){1,3}(?:is|are|was|were|has|have|had|got)\b|\b(?:my|our)\s+(?!(?:mom|mum|dad|mother|father|sister|brother|wife|husband|partner|girlfriend|boyfriend|son|daughter|kid|kids|child|children|baby|family|friend|bestie|buddy|mate|roommate|housemate|fiance|fiancee|nephew|niece|cousin|grandma|grandpa|grandmother|grandfather|caregiver|carer|dog|cat|pet|pup|puppy|kitten|hamster|bird|rabbit|bunny|team|project|stream|game|computer|pc|phone|laptop|console|server|build)\b)(?:[\p{L}][\p{L}'-]*\s+){0,3}(?:just\s+)?(?:turned|turns?|turning|graduated|graduating|began|begins?|start(?:s|ing)?\s+(?:school|college|university|classes|lessons|daycare|kindergarten))\s+\p{L}""", RegexOptions.IgnoreCase)]
+    internal static partial Regex FirstPersonRegex();
+}
