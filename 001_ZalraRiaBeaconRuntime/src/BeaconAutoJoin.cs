@@ -162,7 +162,7 @@ namespace ZalraRia.Beacon.Runtime
 
             // An unknown server reference is logged at Info so the player sees it; other skips go
             // to Verbose, and Disabled is not logged at all.
-            if (decision.Skip == AutoJoinSkip.UnknownRef)
+            if (decision.Skip == AutoJoinSkip.UnknownServer)
             {
                 log.Info(BeaconText.Format("autojoin_unknown_server", reference.Trim()));
                 return;
@@ -196,7 +196,7 @@ namespace ZalraRia.Beacon.Runtime
 
         private static void TickCountdown()
         {
-            if (countdown.Tick(UnityEngine.Time.unscaledDeltaTime) != CountdownState.Elapsed)
+            if (countdown.Tick(UnityEngine.Time.unscaledDeltaTime) != CountdownState.Join)
             {
                 return;
             }
@@ -288,13 +288,13 @@ namespace ZalraRia.Beacon.Runtime
                         log.Info(BeaconText.Format("reconnecting", plan.Attempt, plan.Limit));
                     }
                     break;
-                case ReconnectStep.Declined:
-                    if (plan.Decision == ReconnectDecision.AttemptsExhausted && log != null)
+                case ReconnectStep.Grounded:
+                    if (plan.Decision == ReconnectDecision.OutOfAttempts && log != null)
                     {
                         log.Info(BeaconText.Format("reconnect_stopped", plan.Limit));
                     }
                     break;
-                case ReconnectStep.Refused:
+                case ReconnectStep.Locked:
                     if (log != null)
                     {
                         log.Info(BeaconText.Text("reconnect_locked"));

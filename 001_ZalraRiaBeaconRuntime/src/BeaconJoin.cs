@@ -37,7 +37,7 @@ namespace ZalraRia.Beacon.Runtime
 
         public static bool Active
         {
-            get { return BeaconModules.Active(BeaconModule.Passwords); }
+            get { return BeaconModules.Active(BeaconModule.Join); }
         }
 
         public static bool Joining
@@ -215,7 +215,7 @@ namespace ZalraRia.Beacon.Runtime
             ServerEntry entry = coordinator.Entry;
             JoinAction action = coordinator.OnConnected();
 
-            if (action == JoinAction.Save && entry != null && typed != null)
+            if (action == JoinAction.StoreTyped && entry != null && typed != null)
             {
                 if (BeaconSecrets.Store is IAsyncSecretStore)
                 {
@@ -231,9 +231,9 @@ namespace ZalraRia.Beacon.Runtime
                 }
             }
 
-            // Read before ForgetSecrets clears typed; RecordOnly offers a save instead of saving
+            // Read before ForgetSecrets clears typed; OfferSave offers a save instead of saving
             // directly.
-            string recent = action == JoinAction.RecordOnly ? typed : null;
+            string recent = action == JoinAction.OfferSave ? typed : null;
             ForgetSecrets();
             if (!string.IsNullOrEmpty(recent))
             {
@@ -405,9 +405,9 @@ namespace ZalraRia.Beacon.Runtime
                 coordinator.OnStoredUnreadable();
             }
 
-            if (!injectedNative && result.Found && !string.IsNullOrEmpty(result.Secret))
+            if (!injectedNative && result.Found && !string.IsNullOrEmpty(result.Value))
             {
-                resumedSecret = result.Secret;
+                resumedSecret = result.Value;
                 BeaconSecrets.Redactor.Track(resumedSecret);
             }
             else if (!injectedNative)

@@ -47,7 +47,7 @@ internal static class BeaconMenu
         return (names, files, f.m_profileIndex);
     }
 
-    public static bool Join(ServerAddress address, int? character)
+    public static bool Join(ServerAddress address, int? character = null)
     {
         if (!Ready || !BeaconJoin.TryJoinData(address, out ServerJoinData data)) return false;
         FejdStartup f = FejdStartup.instance;

@@ -41,7 +41,7 @@ namespace ZalraRia.Beacon.Runtime
                 case MenuBackAction.CloseDialog: dialog.Dispose(); break;
                 case MenuBackAction.DeclineSaveOffer: BeaconSaveOffer.Reset(); break;
                 case MenuBackAction.ClosePanel: BeaconPanel.Reset(); break;
-                case MenuBackAction.CancelSearch: BeaconAutoJoin.Cancel(Plugin.Log); break;
+                case MenuBackAction.CancelWait: BeaconAutoJoin.Cancel(Plugin.Log); break;
             }
         }
     }

@@ -6,8 +6,8 @@ using BepInEx.Configuration;
 using ZalraRia.Beacon.Config;
 using ZalraRia.Beacon.Secrets;
 using ZalraRia.Beacon.Servers;
-using ZalraRia.Meadworks.Crucible;
-using ZalraRia.Meadworks.Crucible.UI;
+using ZalraRia.Cyribex.Crucible;
+using ZalraRia.Cyribex.Crucible.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -386,7 +386,7 @@ internal static partial class BeaconPanel
         refresh = null;
         BeaconEditor.Reset();
         KitAlmanacDialog? dialog = KitAlmanacDialog.Active;
-        if (dialog is not null && window is not null && dialog.Parent == window) dialog.Dispose();
+        if (dialog is not null && window is not null && dialog.Window == window) dialog.Dispose();
         list?.Dispose();
         list = null;
         selectedActions.Clear();

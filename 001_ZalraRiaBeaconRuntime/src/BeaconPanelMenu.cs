@@ -1,5 +1,5 @@
 using System;
-using ZalraRia.Meadworks.Crucible.UI;
+using ZalraRia.Cyribex.Crucible.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -42,7 +42,7 @@ public static class BeaconSecrets
         // Any backend other than DPAPI or Disabled gets a session-only memory store.
         Store = backend switch
         {
-            SecretBackend.WindowsDpapi => new DpapiSecretStore(ReadSecretFile, WriteSecretFile),
+            SecretBackend.WindowsDataProtection => new DpapiSecretStore(ReadSecretFile, WriteSecretFile),
             SecretBackend.Disabled => new DisabledSecretStore(),
             _ => MemorySecretStore.SessionOnly()
         };
@@ -77,7 +77,7 @@ public static class BeaconSecrets
         }
         // The fallback warning is logged once per initialization while the keyring is not the
         // backend in use.
-        if (Store is LinuxKeyringStore && Store.Backend != SecretBackend.OperatingSystem
+        if (Store is LinuxKeyringStore && Store.Backend != SecretBackend.LinuxKeyring
             && !reportedFallback)
         {
             reportedFallback = true;

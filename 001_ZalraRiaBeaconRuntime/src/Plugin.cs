@@ -94,7 +94,7 @@ public sealed class Plugin : BaseUnityPlugin
             BeaconModules.Decide(log);
             BeaconSecrets.Initialize(Settings, log);
             BeaconServers.Load(log);
-            if (BeaconModules.Active(BeaconModule.Client))
+            if (BeaconModules.Active(BeaconModule.Join))
             {
                 harmony = new Harmony(Guid);
                 harmony.CreateClassProcessor(
@@ -143,7 +143,7 @@ public sealed class Plugin : BaseUnityPlugin
         started = false;
         try
         {
-            harmony?.UnpatchSelf();
+            harmony?.UnpatchAll(harmony.Id);
         }
         catch (Exception e)
         {

@@ -22,6 +22,7 @@ public sealed partial record ActivationTokenPayload(
     public bool IsTrial => string.Equals(EntitlementType, "trial", StringComparison.OrdinalIgnoreCase)
         || string.Equals(Plan, "trial", StringComparison.OrdinalIgnoreCase);
     public bool IsSubscription => string.Equals(EntitlementType, "subscription", StringComparison.OrdinalIgnoreCase);
+    public bool IsTimeLimited => ExpiresAt is not null;
 }
 
 public sealed record TokenVerification(ActivationTokenPayload? Payload, TokenRejection Rejection)

@@ -50,19 +50,18 @@ public static class BetterTokEventParser
         var metadata = new ChatEventMetadata(
             GiftId: Str(root, "giftId"),
             GiftName: Str(root, "giftName"),
-            Coins: IntOf(Num(root, "coins")),
+            DiamondCount: IntOf(Num(root, "coins")),
             RepeatCount: Math.Max(1, IntOf(Num(root, "repeatCount")) ?? 1));
 
         return new ChatEvent(
-            UserId: userId,
-            UniqueId: uniqueId.Trim(),
-            Nickname: nickname.Trim(),
+            StableViewerId: userId,
+            Username: uniqueId.Trim(),
+            DisplayName: nickname.Trim(),
             Type: type.Value,
             Message: message,
-            Timestamp: received,
-            UserRole: null,
+            OccurredAt: received,
             AvatarUrl: avatar,
-            RawEventName: kind,
+            RawEventType: kind,
             Metadata: metadata,
             Platform: Platform.TikTok);
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace Beacon.Core;
@@ -32,14 +33,14 @@ public sealed record CalendarDay(
     /// overlap, so an entry is never drawn twice in a cell. Both lists are rebuilt on every read.
     /// </summary>
     public IReadOnlyList<CalendarEntry> Starting =>
-        new ReadOnlyList<CalendarEntry>(Entries.Where(x => x.StartsOn == Date).ToList());
+        new ReadOnlyCollection<CalendarEntry>(Entries.Where(x => x.StartsOn == Date).ToList());
 
     /// <summary>
     /// Every entry that does not start on this day, including one whose start falls after it if the
     /// caller put it here. Only entries that Cover the day keep the meaning of continuing.
     /// </summary>
     public IReadOnlyList<CalendarEntry> Continuing =>
-        new ReadOnlyList<CalendarEntry>(Entries.Where(x => x.StartsOn != Date).ToList());
+        new ReadOnlyCollection<CalendarEntry>(Entries.Where(x => x.StartsOn != Date).ToList());
 
     /// <summary>
     /// Whether any entry begins on this day.

@@ -67,7 +67,7 @@ public static class CommunityHistoryPrivacy
             var memories = session.Memories.Where(x => !excluded.Contains(x.ViewerId)).ToArray();
             // Counts are rebuilt from the filtered lists rather than adjusted, so they match what
             // remains after exclusion.
-            int returning = people.Count(x => x.NumberOfLiveStreamsPreviouslyAttended > 0);
+            int returning = people.Count(x => x.PreviousActivityAt is not null);
             return session with
             {
                 People = people,

@@ -54,7 +54,7 @@ public sealed class CompositeMemoryExtractionService(LocalRuleMemoryExtractionSe
             if (!settings.IsAllowed(candidate.Category) || suppressed.Contains(candidate.Category)) continue;
             // Either the source text or the candidate being blocked drops it; review-required
             // drops it only when sensitive suggestions are set to suppress.
-            SensitivityLevel privacy = MemoryPrivacyClassifier.Classify(candidate.OriginalSourceMessage); if (privacy == SensitivityLevel.Blocked || candidate.SensitivityLevel == SensitivityLevel.Blocked || ((privacy == SensitivityLevel.ReviewRequired || candidate.SensitivityLevel == SensitivityLevel.ReviewRequired) && settings.SensitiveSuggestionHandling == SensitiveSuggestionHandling.Suppress)) continue;
+            SensitivityLevel privacy = MemoryPrivacyClassifier.Classify(candidate.OriginalSourceMessage); if (privacy == SensitivityLevel.Blocked || candidate.SensitivityLevel == SensitivityLevel.Blocked || ((privacy == SensitivityLevel.ReviewRequired || candidate.SensitivityLevel == SensitivityLevel.ReviewRequired) && settings.SensitiveSuggestionHandling == SensitiveSuggestionHandling.Block)) continue;
             // Sensitivity takes the stricter level. Confidence is capped by eligibility (0.82 when
             // not useful) and by 0.88 for resolved referents, so 0.95 with eligibility 0.9 and a
             // referent becomes 0.88.

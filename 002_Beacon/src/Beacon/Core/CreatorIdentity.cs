@@ -9,6 +9,8 @@ public sealed partial class CreatorPlatformIdentity
     public string Username { get; set; } = string.Empty;
     public string DisplayName { get; set; } = string.Empty;
     public DateTimeOffset? ConfirmedAt { get; set; }
+    [JsonIgnore]
+    public bool IsConfirmed => ConfirmedAt is not null;
 
     public bool Matches(Platform platform, string? stablePlatformUserId, string? username)
     {
@@ -44,6 +46,11 @@ public sealed partial class CreatorIdentity
     /// </summary>
     [JsonIgnore]
     public bool IsConfirmed => IsLegacyConfirmed || Accounts.Any(x => x.IsConfirmed);
+    /// <summary>
+    /// The top-level fields from before per-platform accounts count as confirmed once ConfirmedAt is set.
+    /// </summary>
+    [JsonIgnore]
+    public bool IsLegacyConfirmed => ConfirmedAt is not null;
 
     /// <summary>
     /// A confirmed per-platform account takes precedence, and the last one added wins if several

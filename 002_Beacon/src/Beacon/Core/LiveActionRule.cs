@@ -59,7 +59,7 @@ public static class LiveActionRuleEvaluator
     {
         // Only rules that run the StreamerBot action can match; a rule with any other action type
         // is never selected.
-        if (!rule.Enabled || rule.ActionType != LiveActionActionType.StreamerBotDoAction)
+        if (!rule.Enabled || rule.ActionType != LiveActionActionType.StreamerBot)
             return false;
         // These values can come from stored data, so an undefined trigger or action value rejects
         // the rule rather than falling through.

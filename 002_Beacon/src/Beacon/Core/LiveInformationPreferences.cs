@@ -137,7 +137,7 @@ public static class LiveSurfacing
         if (memory.Occurrence is { } occurrence)
         {
             var relevance = MemoryTemporal.StateOf(occurrence, today).Relevance;
-            return relevance is TemporalRelevance.Passed or TemporalRelevance.Ended;
+            return relevance is TemporalRelevance.FollowUp or TemporalRelevance.Historical;
         }
 
         if (memory.FollowUpAt is { } follow)

@@ -20,7 +20,7 @@ public static class LiveTimelineBuilder
         var priorCounts = previousSessions.SelectMany(x => x.People.Select(p => p.ViewerId).Distinct())
             .GroupBy(x => x).ToDictionary(x => x.Key, x => x.Count());
         var regulars = CommunityBuilder.BuildRegulars(previousSessions).Select(x => x.ViewerId).ToHashSet();
-        var events = new List<LiveTimelineEvent> { new(LiveTimelineEventType.LiveStarted, session.StartedAt, "LIVE started") };
+        var events = new List<LiveTimelineEvent> { new(LiveTimelineEventType.LiveStarted, session.StartedAt, "LIVE started", "") };
         if (liveTypes.TryGetValue(session.SessionId, out var liveType) && !string.IsNullOrWhiteSpace(liveType))
             events.Add(new(LiveTimelineEventType.LiveTypeApplied, session.StartedAt.AddTicks(1), liveType, "Game or LIVE type"));
         foreach (var person in session.People.DistinctBy(x => x.ViewerId))
@@ -52,7 +52,7 @@ public static class LiveTimelineBuilder
             // A gap that is still open gets an interruption event with no restore event.
             if (gap.EndedAt is { } restored) events.Add(new(LiveTimelineEventType.ConnectionRestored, restored, $"{gap.Platform} connection restored", "Same LIVE continued"));
         }
-        events.Add(new(LiveTimelineEventType.LiveEnded, session.EndedAt, "LIVE ended"));
+        events.Add(new(LiveTimelineEventType.LiveEnded, session.EndedAt, "LIVE ended", ""));
         // Events are sorted by time, then by event type, so ties such as the type label at
         // StartedAt plus one tick fall after LiveStarted. A session with no entry in liveTypes, or
         // with a null entry, is titled "Unlabeled LIVE".

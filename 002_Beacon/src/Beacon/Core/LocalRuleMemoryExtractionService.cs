@@ -247,8 +247,8 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
             var candidate = new MemoryCandidate(
                 category, summary, parsed.OriginalWording, evidence, confidence, utility, sensitivity,
                 followUp, followUpDate, parsed.IsInferred, explanation,
-                SourceMessageId: null, DuplicateDisposition: DuplicateDisposition.None,
-                ProposedAssertion: prior, TemporalReference: context.CurrentTimestamp,
+                DuplicateDisposition: DuplicateDisposition.None,
+                ContinuesSourceMessage: prior, SourceTimestamp: context.CurrentTimestamp,
                 TransitionPlan: null, ResolvedAntecedent: quotedSource);
             var plan = MemoryStateTransition.Plan(evidence, rawClause, category,
                 context.ExistingSuggestions, context.ApprovedMemories);
@@ -260,7 +260,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
                 // Without a matching prior memory, a repair, clear or supersede marker is dropped
                 // unless its clause is an independent, first-person or speaker-owned assertion. A
                 // bare "actually no" then clears nothing.
-                if ((reading.IsRepair || reading.Kind is MemoryTransitionKind.Clear or MemoryTransitionKind.Supersede) &&
+                if ((reading.IsRepair || reading.Kind is MemoryTransitionKind.Retraction or MemoryTransitionKind.Replacement) &&
                     !MemoryPropositionInterpreter.IsIndependentAssertion(clause) &&
                     !MemoryPropositionInterpreter.IsFirstPersonClause(clause) &&
                     !MemoryEligibilityGate.IsSpeakerOwnClause(clause))
@@ -268,7 +268,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
             }
             // During a continuation with no plan, a clause that only adds an independent detail is
             // dropped, because it refers to the prior line rather than asserting something new.
-            if (plan is null && prior is not null && MemoryStateTransition.DetailOf(rawClause) is { Slot: not MemoryDetailSlot.None, Independent: true })
+            if (plan is null && prior is not null && MemoryStateTransition.DetailOf(rawClause) is { Slot: not MemoryDetailSlot.None, Anaphoric: true })
                 continue;
             // A clause survives only if it is useful, plans a state change, or carries an eligible
             // follow-up date.
@@ -284,7 +284,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
                 // the antecedent. Otherwise the detail is merged into the antecedent's wording.
                 summary = detail.Slot == MemoryDetailSlot.None
                     ? BuildSummary(targetCategory, MemoryStateTransition.RewriteReferent(clause, antecedent))
-                    : MemoryStateTransition.MergeDetail(antecedent, detail.Slot, detail.Text);
+                    : MemoryStateTransition.MergeDetail(antecedent, detail.Slot, detail.Value);
                 candidate = candidate with { Category = targetCategory, ProposedSummary = summary, ResolvedAntecedent = antecedent, ExtractionReason = $"Resolved to the claim it corrects: “{antecedent}”." };
             }
             candidate = candidate with { TransitionPlan = plan };
@@ -326,7 +326,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
         // a third person. It never declares anything about the speaker.
         if (IsAsking(normalized)) return false;
         // This check runs with no prior context, so it can only judge the message on its own.
-        return MemoryEligibilityGate.Evaluate(normalized, continuesPreviousThought: false).IsUseful;
+        return MemoryEligibilityGate.Evaluate(normalized, usesRecentContext: false).IsUseful;
     }
 
     /// <summary>

@@ -888,11 +888,11 @@ public static partial class MemoryEligibilityGate
         // The order sets the precedence: Relationship comes before Viewer, which comes before
         // SharedPlan. The role is recorded only when a later branch accepts the message.
         var subjectRole = relationshipGate
-            ? MemorySubjectRole.Relationship
+            ? MemorySubjectRole.ViewerRelationship
             : establishedViewerFact
                 ? MemorySubjectRole.Viewer
                 : durableViewerFact || shorthandMilestone || upcomingOccasionFrame
-                    ? MemorySubjectRole.SharedPlan
+                    ? MemorySubjectRole.ImplicitViewer
                     : MemorySubjectRole.Unknown;
 
         var hasDurableSignal = habitualActivity ||

@@ -309,19 +309,4 @@ public static partial class MemoryEligibilityGate
         "was", "were", "has", "had", "got", "went", "woke", "says", "said",
         "likes", "loves", "hates", "needs", "knocked", "wont", "won't", "cant", "can't"
     };
-
-    private readonly partial struct PredicateAspect : IEquatable<PredicateAspect>
-    {
-        /// <summary>
-        /// Stored only through the constructor, so an aspect cannot change after it is created.
-        /// </summary>
-        private readonly bool isNegatedOrCeased;
-        private readonly bool isProspective;
-
-        public PredicateAspect(bool IsNegatedOrCeased, bool IsProspective)
-        {
-            isNegatedOrCeased = IsNegatedOrCeased;
-            isProspective = IsProspective;
-        }
-    }
 }

@@ -10,7 +10,7 @@ public static class MemoryScheduling
     public static Need Of(ViewerMemory memory)
     {
         // A memory that is placed, has a temporal source, or is archived never asks for a date.
-        if (memory.Occurrence is not null || memory.TemporalSource != TemporalMemorySource.None || memory.IsArchived)
+        if (memory.Occurrence is not null || memory.TemporalSource != MemoryTemporalSource.None || memory.IsArchived)
             return Need.No;
         if (!string.IsNullOrEmpty(memory.UnresolvedTemporalExpression))
             return new Need(true, memory.UnresolvedTemporalExpression);

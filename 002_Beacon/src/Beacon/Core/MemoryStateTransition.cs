@@ -120,6 +120,78 @@ public static partial class MemoryStateTransition
         => Plan(context.CurrentMessage, context.CurrentMessage, null, context.ExistingSuggestions, context.ApprovedMemories) is not null;
 
     /// <summary>
+    /// The plan for a clause that corrects, replaces, reschedules, retracts, ends or adds a detail
+    /// to exactly one awaiting suggestion or, failing that, one approved memory; null when the
+    /// clause changes nothing or no single claim is its target.
+    /// </summary>
+    public static MemoryStateTransitionPlan? Plan(
+        string evidence,
+        string clause,
+        MemoryCategory? category,
+        IReadOnlyList<MemorySuggestion> suggestions,
+        IReadOnlyList<ViewerMemory> memories)
+    {
+        if (string.IsNullOrWhiteSpace(clause)) return null;
+        var awaiting = suggestions.Where(x => MemoryReviewQueue.CouldBeAwaitingReview(x.Status))
+            .Select(x => new Claim(x.Id, x.Category, x.ProposedSummary)).ToList();
+        var live = memories.Where(x => !x.IsArchived && x.LifecycleState == MemoryLifecycleState.Active)
+            .Select(x => new Claim(x.Id, x.Category, string.IsNullOrWhiteSpace(x.Details) ? x.Summary : x.Summary + "\n" + x.Details)).ToList();
+        // A role statement ("Sam is my brother") replaces a claim without any correction marker.
+        if (RelationalRoleSwap(clause, awaiting, live) is { } swap) return swap;
+
+        var reading = Read(clause);
+        // A hedged detail ("maybe she's 5") settles nothing; an unhedged one refines its target.
+        var detail = reading.DetailSlot != MemoryDetailSlot.None
+            && !UncertainRegex().IsMatch(LocalRuleMemoryExtractionService.ForMatching(clause));
+        var kind = reading.Kind switch
+        {
+            MemoryTransitionKind.None or MemoryTransitionKind.Cessation when ReplacementIn(clause) => MemoryTransitionKind.Replacement,
+            MemoryTransitionKind.None or MemoryTransitionKind.Uncertain when detail => MemoryTransitionKind.Refinement,
+            var read => read
+        };
+        if (kind is MemoryTransitionKind.None or MemoryTransitionKind.Uncertain) return null;
+        reading = reading with { Kind = kind };
+        // A correction read from negation alone ("I don't have a dog") only denies a claim that
+        // states the same proposition, like and dislike counting as one.
+        var denial = kind == MemoryTransitionKind.Correction && reading.Negated && !reading.IsRepair && reading.WithdrawnComplement is null;
+        var denied = PropositionWords(clause);
+
+        Claim? Target(List<Claim> claims)
+        {
+            if (detail) claims = claims.Where(x => DetailHostCategories.Contains(x.Category) && DetailSubjectFits(clause, x.Text)).ToList();
+            if (denial) claims = claims.Where(x => denied.IsSubsetOf(PropositionWords(x.Text))).ToList();
+            // The clause's own words first, then the whole evidence, which carries the line an
+            // anaphoric clause points back to; a detail with no words takes its only host.
+            return SelectIn(claims, clause, category, reading)
+                ?? (evidence != clause ? SelectIn(claims, evidence, category, reading) : null)
+                ?? (detail && claims.Count == 1 ? claims[0] : null);
+        }
+
+        var target = Target(awaiting);
+        var awaitingTarget = target is not null;
+        target ??= Target(live);
+        if (target is null) return null;
+
+        // An awaiting claim that is only withdrawn leaves nothing to propose; an approved one is
+        // never changed silently, so its change is always proposed for review.
+        var withdrawnOnly = kind == MemoryTransitionKind.Retraction || denial;
+        var lead = RepairInitiatorRegex().Replace(clause.Trim(), string.Empty).Trim(' ', ',', ':', '!', '-');
+        var wordingFromTarget = detail
+            || CessationSlot(clause) is not null
+            || kind != MemoryTransitionKind.Retraction && DetailHostCategories.Contains(target.Category) && AnaphoricLeadRegex().IsMatch(lead);
+        return new MemoryStateTransitionPlan(
+            kind,
+            UpdateKindOf(kind),
+            awaitingTarget ? new[] { target.Id } : Array.Empty<Guid>(),
+            awaitingTarget ? null : target.Id,
+            target.Text,
+            target.Category,
+            ReasonFor(kind, target.Text),
+            EmitsSuggestion: !(awaitingTarget && withdrawnOnly),
+            WordingFromTarget: wordingFromTarget);
+    }
+
+    /// <summary>
     /// Puts a detail value into the target text: an age or name already in
     /// the text is replaced in place, otherwise the value is appended unless
     /// the text already holds it.
@@ -327,8 +399,8 @@ public static partial class MemoryStateTransition
                 target.Text,
                 target.Category,
                 "Looks like a current fact replaces something already saved: “" + Head(target.Text) + "”",
-                SupersedeCurrentOut: true,
-                ElideSupersededPrevious: false);
+                EmitsSuggestion: true,
+                WordingFromTarget: false);
         }
 
         var approved = live.Where(Opposes).ToList();
@@ -343,8 +415,8 @@ public static partial class MemoryStateTransition
             approved[0].Text,
             approved[0].Category,
             "Looks like a current fact replaces something already saved: “" + Head(approved[0].Text) + "”",
-            SupersedeCurrentOut: true,
-            ElideSupersededPrevious: false);
+            EmitsSuggestion: true,
+            WordingFromTarget: false);
     }
 
     private static (string Subject, string Role)? RelationalRoleFrame(string text)

@@ -18,17 +18,17 @@ public enum TwitchEventSubMessageType { Welcome, Keepalive, Notification, Reconn
 public enum SessionEndState { Active, Completed, Interrupted }
 public enum SuggestionStatus { Pending, Accepted, Denied, Expired, Snoozed }
 public enum OverlayCardMode { Minimal, Standard, Full }
-public enum ViewerHudMode { Compact, Expanded, AutoExpand }
+public enum ViewerHudMode { Compact, Expanded, AutoExpand, Combined }
 public enum ViewerHudDensity { Compact, Comfortable, Spacious }
-public enum ViewerHudContentSize { Small, Medium, Large, ExtraLarge }
+public enum ViewerHudContentSize { Small, Medium, Large, ExtraLarge, Compact }
 public enum ViewerActivityState { Active, Inactive }
 public enum OverlayAnchor { TopLeft, TopCenter, TopRight, CenterLeft, CenterRight, BottomLeft, BottomCenter, BottomRight, Custom }
 public enum MemorySubjectRole { Viewer, ViewerRelationship, ImplicitViewer, Unknown }
 public enum MemoryApprovalMode { ImmediateOverlay, QuietQueue, BetweenAction, PostStreamReview }
-public enum MemoryDetailSlot { None, Age, Name, Count, Description }
+public enum MemoryDetailSlot { None, Age, Name, Count, Description, Whole }
 public enum MemoryEventContext { RealEvent, MetaDiscussion, Retrospective }
 public enum MemoryUpdateKind { Correction, Reschedule, Cancellation, Supersession }
-public enum MemoryTransitionKind { None, Correction, Reschedule, Replacement, Retraction, Cessation, Completion, Refinement, Uncertain }
+public enum MemoryTransitionKind { None, Correction, Reschedule, Replacement, Retraction, Cessation, Completion, Refinement, Uncertain, Remove, RecordFact, LifecycleChanged, LifecycleRestored }
 public enum MemoryInterpretationTask { InterpretMemoryMessage, ClassifyEventContext, InterpretMemoryUpdate }
 public enum LiveEffectId { ConfettiBurst, HeartRain, MoneyRain, LightningStrike, Glitch, GoldenCelebration, DanceParty, GiftFirework, EmojiRain, VictoryLap, LoveBomb, BirthdayParty, RedAlert, RageMode, AlienMode, IceMode, MainCharacter, Disco, SparkleBurst, WelcomeBack, NewRegularCelebration, MilestoneCelebration }
 public enum LiveEffectMediaKind { Image, AnimatedGif, ShortVideo, Sound }
@@ -36,7 +36,7 @@ public enum LiveEffectStatus { Active, Queued, Completed, Cancelled }
 public enum LiveEffectTriggerSource { Manual, Gift, SpecificGift, GiftValue, Follow, Share, Subscription, FirstAppearance, BecameRegular, ReturnedAfterDays, LiveMilestone }
 public enum LiveEffectsOrientation { Landscape, Portrait }
 public enum LiveEffectsExperimentEvent { PageOpened, OverlaySetupCompleted, EffectTested, EffectAdded, EffectEnabled, EffectFired, EffectDisabled, EffectRemoved, StopAllUsed }
-public enum MemoryCategory { Work, Education, Family, Pets, Hobbies, Goals, Milestones, UpcomingEvents, Preferences, BroadLocation, Other, Food, Music, Games, Health, Birthday, Activity, Relationship, Travel, Friends, Dislikes, LifeUpdate }
+public enum MemoryCategory { Work, Education, Family, Pets, Hobbies, Goals, Milestones, UpcomingEvents, Preferences, BroadLocation, Other, Food, Music, Games, Health, Birthday, Activity, Relationship, Travel, Friends, Dislikes, LifeUpdate, LikesAndDislikes, PersonalDetails, FunEvents, CatchphrasesAndInsideJokes, ImportantNotes }
 
 public enum ViewerHudBlock { Avatar, DisplayName, Username, ViewerStatus, FavoriteVipBadge, ImportantReminder, SuggestedFollowUp, SuggestedResponse, UpcomingEvent, OngoingStory, Birthdays, Pets, Work, School, Hobbies, Goals, Family, BroadLocation, ManualNotes, OtherApprovedMemories, LastSeen, FirstSeen, SessionsSeen, CommentCount, SupporterStatus }
 public enum ViewerHudFactCategory { Identity, LastSeen, SessionCount, Reminders, Birthdays, UpcomingEvents, OngoingStories, Work, School, Pets, Hobbies, Goals, Family, Location, ManualNotes, SuggestedFollowUp, SuggestedResponse }
@@ -51,7 +51,7 @@ public enum ManifestRejection { None, MalformedJson, UnsupportedSchema, WrongPro
 /// </summary>
 public enum TokenRejection { None, Malformed, WrongPrefix, BadSignature, WrongProduct, WrongDevice, UnsupportedVersion, NoVerificationKey }
 public enum UpdateDecision { UpToDate, UpdateAvailable, Unreachable, Invalid }
-public enum MemoryTemporalSource { Automatic, Manual, ManuallyCleared }
+public enum MemoryTemporalSource { None, Automatic, Manual, ManuallyCleared }
 public enum OccurrencePrecision { Day, Week, Month }
 public enum OccurrenceRecurrence { None, Yearly }
 
@@ -66,9 +66,8 @@ public enum LiveCoachSensitivity { Low, Normal, High }
 public enum LiveInformationCategory { Reminders, ImportantDates, Pets, WorkAndSchool, Hobbies, Family, Goals, Location, Other }
 public enum LivePreference { Off, Normal, Priority }
 public enum LiveProviderAvailability { Available, ComingSoon }
-public enum LiveTimelineEventType { LiveStarted, PersonNew, PersonSecondLive, RegularActive, LongTimeReturn, MemorySaved, GoalCompleted, CoverageGapStarted, CoverageRestored, LiveType, LiveEnded }
+public enum LiveTimelineEventType { LiveStarted, NewcomerActivity, SecondLiveReturned, RegularActivity, LongAbsenceReturned, MemorySaved, GoalCompleted, ConnectionInterrupted, ConnectionRestored, LiveTypeApplied, LiveEnded }
 public enum MemoryLifecycleState { Active, Resolved, Archived, Expired, Superseded }
-public enum OverlayCardStatus { NotShown, Queued, Displayed, Discarded }
 /// <summary>
 /// This kind is internal, so it appears in no public contract.
 /// </summary>
@@ -81,7 +80,7 @@ public enum TemporalRelevance { Future, ThisWeek, Tomorrow, Today, FollowUp, His
 /// outranks a reminder, and a reminder outranks a first comment. The gaps leave room to add levels
 /// between them without renumbering.
 /// </summary>
-public enum ViewerCardPriority { Preview = 20, ContextualJoin = 60, NewViewerFirstComment = 70, ReturningViewerFirstComment = 80, UnresolvedReminder = 100, Manual = 110 }
+public enum ViewerCardPriority { Preview = 20, LowValueGift = 40, ContextualJoin = 60, NewViewerFirstComment = 70, ReturningViewerFirstComment = 80, UnresolvedReminder = 100, Manual = 110 }
 /// <summary>
 /// Ambiguous is kept apart from no match, so callers can tell several candidates from none.
 /// </summary>

@@ -3,19 +3,13 @@ using System.Text.Json.Serialization;
 
 namespace Beacon.Core;
 
-public enum Platform
-{
-    TikFinity,
-    Simulated
-}
-
 public enum ConnectorState
 {
     Disconnected,
     Connecting,
     Connected,
     Reconnecting,
-    Error
+    Faulted
 }
 
 public enum ChatEventType
@@ -29,7 +23,8 @@ public enum ChatEventType
     Subscription,
     SuperFan,
     TreasureChest,
-    Unknown
+    Unknown,
+    Cheer
 }
 
 /// <summary>

@@ -25,5 +25,5 @@ public sealed partial class NormalizedMemoryDuplicateDetector : IMemoryDuplicate
     private static HashSet<string> Tokens(string value) => WordRegex().Matches(value.ToLowerInvariant()).Select(x => Canonical(Stem(x.Value))).Where(x => x.Length > 1 && !StopWords.Contains(x)).ToHashSet(StringComparer.Ordinal);
     private static string Stem(string value) => value.EndsWith('s') && value.Length > 4 ? value[..^1] : value;
     private static string Canonical(string value) => value switch { "job" or "jobs" or "work" or "works" or "worked" or "working" => "work", "fav" or "fave" or "favorite" or "favourite" => "favorite", "like" or "love" or "likes" or "liked" or "loves" or "loved" or "enjoy" or "enjoys" => "like", "hate" or "hates" or "hated" or "dislike" or "dislikes" => "dislike", "from" or "live" or "lives" or "living" => "location", "dog" or "pup" or "dogs" or "puppy" => "dog", "cat" or "cats" or "kitty" or "kitten" => "cat", "bday" => "birthday", "uni" or "college" or "university" => "college", _ => value };
-    [GeneratedRegex("[a-z0-9']+")] [GeneratedCode("System.Text.RegularExpressions.Generator", "8.0.14.42015")] private static partial Regex WordRegex();
+    [GeneratedRegex("[a-z0-9']+")] private static partial Regex WordRegex();
 }

@@ -66,6 +66,6 @@ public static class ReferencedViewerFlow
 
         // Recall is flagged as coming from a mention, so it can tell this apart from a sender
         // lookup.
-        return new ReferencedViewerFocus(target, recall.Recall(target, chatEvent, redirectedFromMention: true));
+        return new ReferencedViewerFocus(target, recall.Recall(target, chatEvent, subjectAlreadyResolved: true));
     }
 }

@@ -35,18 +35,17 @@ public static class TwitchNormalization
         }
 
         return new ChatEvent(
-            UserId: id,
-            UniqueId: login,
+            StableViewerId: id,
+            Username: login,
             DisplayName: string.IsNullOrWhiteSpace(display) ? login : display,
             Type: ChatEventType.Comment,
-            Text: message.Event.ValueKind == JsonValueKind.Object &&
+            Message: message.Event.ValueKind == JsonValueKind.Object &&
                   message.Event.TryGetProperty("message", out var body)
                 ? Text(body, "text")
                 : "",
-            ReceivedAt: message.Timestamp,
-            ProviderEventId: message.MessageId,
-            RoomId: null,
-            Provider: TwitchSubscriptions.ChatMessage,
+            OccurredAt: message.Timestamp,
+            EventId: message.MessageId,
+            RawEventType: TwitchSubscriptions.ChatMessage,
             Metadata: null,
             Platform: Platform.Twitch);
     }

@@ -86,7 +86,7 @@ public sealed class ViewerCardRelevanceRanker : IViewerCardRelevanceRanker
     }
 
     private static bool IsCurrent(ViewerMemory memory, DateTimeOffset now)
-        => !memory.IsArchived && memory.LifecycleState == ViewerMemoryLifecycleState.Active && (memory.ExpiresAt is null || memory.ExpiresAt > now);
+        => !memory.IsArchived && memory.LifecycleState == MemoryLifecycleState.Active && (memory.ExpiresAt is null || memory.ExpiresAt > now);
 
     private static string FirstNonEmpty(params string?[] values)
         => values.FirstOrDefault(x => !string.IsNullOrWhiteSpace(x))?.Trim() ?? string.Empty;

@@ -60,7 +60,7 @@ public sealed class ViewerCardPolicy(IBeaconRepository repository, ICreatorIdent
             // Only the first comment in a session queues a card; the cooldown delays it but never
             // blocks it.
             if (!isFirstComment) return Reject("Not shown: repeated chat from this viewer in the active session.");
-            var priority = hasUnresolvedReminder ? ViewerCardPriority.Reminder : isNewViewer ? ViewerCardPriority.Standard : ViewerCardPriority.Returning;
+            var priority = hasUnresolvedReminder ? ViewerCardPriority.UnresolvedReminder : isNewViewer ? ViewerCardPriority.NewViewerFirstComment : ViewerCardPriority.ReturningViewerFirstComment;
             var reason = remaining > TimeSpan.Zero ? $"Queued: first chat this session; per-viewer cooldown has {Math.Ceiling(remaining.TotalSeconds)}s remaining."
                 : isNewViewer ? "Queued: first chat this session from a new viewer." : "Queued: first chat this session from a returning viewer.";
             // Remaining cooldown is reported as the delay; comments are the only path marked as a
@@ -76,7 +76,7 @@ public sealed class ViewerCardPolicy(IBeaconRepository repository, ICreatorIdent
         // At least one reason is required; approved memories count only when the creator enables
         // join cards with memories.
         if (!hasUnresolvedReminder && !(showJoinCardsWithMemories && hasApprovedMemories) && !isVip && !isReturningAfterLongAbsence && !showAllReturningJoins) return Reject(isJoin ? "Not shown: join had no reminder, meaningful approved context, VIP status, milestone, or long absence." : "Not shown: first activity had no reminder, meaningful approved context, VIP status, milestone, or long absence.");
-        var activityPriority = hasUnresolvedReminder ? ViewerCardPriority.Reminder : ViewerCardPriority.Contextual; var event_ = eventType switch { ChatEventType.Gift => "gift", ChatEventType.Follow => "follow", ChatEventType.Share => "share", ChatEventType.Subscription => "subscription", _ => "activity" };
+        var activityPriority = hasUnresolvedReminder ? ViewerCardPriority.UnresolvedReminder : ViewerCardPriority.ContextualJoin; var event_ = eventType switch { ChatEventType.Gift => "gift", ChatEventType.Follow => "follow", ChatEventType.Share => "share", ChatEventType.Subscription => "subscription", _ => "activity" };
         // The reason names the first matching cause in the order cooldown, reminder, VIP, long
         // absence, memories, setting; the order is not the same as the check above.
         var reason_ = isJoin ? remaining > TimeSpan.Zero ? $"Queued: contextual join; per-viewer cooldown has {Math.Ceiling(remaining.TotalSeconds)}s remaining." : hasUnresolvedReminder ? "Queued: returning join with an unresolved reminder." : isVip ? "Queued: VIP viewer joined." : isReturningAfterLongAbsence ? "Queued: viewer returned after a long absence." : hasApprovedMemories ? "Queued: returning join with approved memories." : "Queued: returning join enabled by creator setting."
@@ -101,5 +101,5 @@ public sealed class ViewerCardPolicy(IBeaconRepository repository, ICreatorIdent
     /// Memories in the Other category count only with a follow-up date or approval within the last
     /// 90 days; other categories count while confirmed, unarchived and unexpired.
     /// </summary>
-    private static bool IsMeaningful(ViewerMemory memory) { var now = DateTimeOffset.UtcNow; return !memory.IsArchived && memory.LifecycleState == MemoryLifecycleState.Confirmed && (memory.ExpiresAt is null || memory.ExpiresAt > now) && (memory.Category != MemoryCategory.Other || memory.FollowUpAt is not null || memory.ApprovedAt >= now.AddDays(-90)); }
+    private static bool IsMeaningful(ViewerMemory memory) { var now = DateTimeOffset.UtcNow; return !memory.IsArchived && memory.LifecycleState == MemoryLifecycleState.Active && (memory.ExpiresAt is null || memory.ExpiresAt > now) && (memory.Category != MemoryCategory.Other || memory.FollowUpAt is not null || memory.ApprovedAt >= now.AddDays(-90)); }
 }

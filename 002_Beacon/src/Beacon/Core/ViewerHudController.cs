@@ -234,7 +234,7 @@ public sealed class ViewerHudController:IViewerHudController
  {
   // A one-off dated memory whose date has passed is either a follow-up candidate or left out
   // entirely; the HUD never keeps counting down to a date that is no longer present tense.
-  if(memory.Occurrence is{Recurrence:MemoryRecurrence.None}
+  if(memory.Occurrence is{Recurrence:OccurrenceRecurrence.None}
    &&LiveSurfacing.DateHasPassed(memory,now,zone))
    return MemoryTemporal.StateOf(memory,now,zone) is{}transient
     &&transient.Relevance==TemporalRelevance.FollowUp?ViewerHudBlock.SuggestedFollowUp:null;

@@ -4,13 +4,6 @@ using System.Collections.Generic;
 
 namespace Beacon.Core;
 
-public enum ViewerCardPriority
-{
-    Primary = 0,
-    Secondary = 1,
-    Background = 2
-}
-
 /// <summary>
 /// Status values are fixed integers, so renumbering changes stored or compared outcomes.
 /// </summary>

@@ -61,6 +61,10 @@ public sealed class ViewerPlatformIdentity
     public DateTimeOffset FirstSeenAt { get; set; } = DateTimeOffset.UtcNow;
     public DateTimeOffset LastSeenAt { get; set; } = DateTimeOffset.UtcNow;
     public DateTimeOffset? LinkedAt { get; set; }
+    public bool IsFollower { get; set; }
+    public bool IsModerator { get; set; }
+    public bool IsSubscriber { get; set; }
+    public bool HasBadge { get; set; }
     public DateTimeOffset CreatedAt { get; set; } = DateTimeOffset.UtcNow;
     public DateTimeOffset UpdatedAt { get; set; } = DateTimeOffset.UtcNow;
 }

@@ -1,6 +1,6 @@
 using System.Text.RegularExpressions;
 
-namespace Beacon.Core.Platform;
+namespace Beacon.Core.PlatformPatterns;
 
 /// <summary>
 /// AOT-friendly regex definitions for future/goal-oriented speech detection.

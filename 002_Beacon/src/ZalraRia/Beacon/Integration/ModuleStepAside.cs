@@ -167,7 +167,7 @@ namespace ZalraRia.Beacon.Integration
         /// it. It is matched by its GUID or by its display name.
         /// </summary>
         public static readonly ModuleSource AutoConnector = new ModuleSource(
-            "MidnightsFX.Autoconnect",
+            "ExampleAuthor.Autoconnect",
             "AutoConnector",
             BeaconModule.Join,
             new[] { "AutoConnector" });

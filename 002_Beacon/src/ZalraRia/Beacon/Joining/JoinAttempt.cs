@@ -59,7 +59,7 @@ namespace ZalraRia.Beacon.Joining
             if (Entry != null && hasStored && skipPrompt && !storedRejected)
             {
                 sentStored = true;
-                return JoinAction.SendStored;
+                return JoinAction.Inject;
             }
             return JoinAction.AskPlayer;
         }

@@ -170,7 +170,7 @@ namespace ZalraRia.Beacon.Joining
             if (kind == DisconnectKind.WrongPassword && finished != null && finished.OnRejected() == JoinAction.ReconnectAndAsk)
             {
                 rejoinForPassword = target;
-                return new MenuOutcome(kind, target, MenuStep.RejoinForPassword, wasConnected);
+                return new MenuOutcome(kind, target, MenuStep.Retry, wasConnected);
             }
 
             return new MenuOutcome(kind, target, MenuStep.None, wasConnected);

@@ -196,7 +196,7 @@ public static class ReconnectRules
     public const int MaxAttempts = 10;
 
     /// <summary>
-    /// Server locks are final. Only a plain network drop is retried, within
+    /// Server locks are final. Only an unexpected drop is retried, within
     /// its hard cap.
     /// </summary>
     public static ReconnectDecision Decide(
@@ -216,7 +216,7 @@ public static class ReconnectRules
             return ReconnectDecision.Locked;
         }
 
-        if (kind != DisconnectKind.NetworkDrop)
+        if (kind != DisconnectKind.Unexpected)
         {
             return ReconnectDecision.NotAfterThis;
         }
@@ -225,7 +225,7 @@ public static class ReconnectRules
         // of 50 allows ten.
         var cap = Math.Max(MinAttempts, Math.Min(MaxAttempts, maxAttempts));
         return attemptsSoFar < cap
-            ? ReconnectDecision.Reconnect
+            ? ReconnectDecision.Retry
             : ReconnectDecision.OutOfAttempts;
     }
 

@@ -18,7 +18,7 @@ namespace System.Text.RegularExpressions.Generated
 
         /// <summary>Initializes the instance.</summary>
         private FamilyQuoteRegex()
-            : base(Pattern, RegexOptions.IgnoreCase, RegexSearchHelpers.s_defaultTimeout)
+            : base(Pattern, RegexOptions.IgnoreCase)
         {
         }
     }

@@ -1,0 +1,3 @@
+namespace Beacon.Core;
+
+public enum ConnectionHealthState { TikFinityUnavailable, Connecting, Connected, WaitingForLiveEvents, ReceivingEvents, NoRecentEvents, Reconnecting, Error }

@@ -1,0 +1,3 @@
+namespace Beacon.Core;
+
+public enum HudDisplayMode { OverlayWindow }

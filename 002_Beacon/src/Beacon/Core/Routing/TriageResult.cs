@@ -1,0 +1,3 @@
+namespace Beacon.Core.Routing;
+
+public enum TriageResult { Direct, NextMonth, TravelMode }
