@@ -68,11 +68,11 @@ public static partial class MemoryEligibilityGate
     private static partial Regex SessionFrameActivityRegex();
 
     // Ranked ladder standing: "gold 3", "ranked up", "hardstuck", "placement matches", "40 lp".
-    [GeneratedRegex(@"\b(?:iron|bronze|silver|gold|plat(?:inum)?|emerald|diamond|masters?|grandmaster|challenger|champion|immortal|ascendant|radiant|legend)\s+[1-5]\b|\b(?:ranked|rank(?:ing)?)\s+(?:up|down)\b|\bde-?rank(?:ed|ing)?\b|\bhard-?stuck\b|\b(?:placement|promo(?:tion)?|promos)\s+(?:matches|games|series)\b|\b\d+\s*(?:lp|rr|mmr|sr|elo)\b|\b(?:climb(?:ed|ing)?|grind(?:ed|ing)?)\s+(?:the\s+)?(?:ladder|ranks)\b", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"\b(?:iron|bronze|silver|gold|plat(?:inum)?|emerald|diamond|masters?|grandmaster|challenger|champion|immortal|ascendant|radiant|legend)\s+[1-5]\b|\b(?:ranked|rank(?:ing)?)\s+(?:up|down)\b|\bde-?rank(?:ed|ing)?\b|\bhard-?stuck\b|\b(?:placement|promo(?:tion)?|promos)\s+(?:matches|games|series)\b|\b\d+\s*(?:lp|rr|mmr|sr|elo)\b|\b(?:climb(?:ed|ing)?|grind(?:ed|ing)?)\s+(?:the\s+)?(?:ranked\s+ladder|ranks)\b", RegexOptions.IgnoreCase)]
     private static partial Regex SessionLadderRegex();
 
-    // A ranked or competitive grind: "grinding ranked", "queueing comp", "grind to diamond elo".
-    [GeneratedRegex(@"\b(?:grind(?:s|ed|ing)?|play(?:s|ed|ing)?|queu(?:e|es|ed|ing)|spamm?(?:ing)?|sweat(?:ing)?|tryhard(?:ing)?)\s+(?:some\s+|more\s+)?(?:ranked|comp(?:etitive)?|solo\s*q(?:ueue)?|duo\s*q(?:ueue)?|ladder)\b|\branked\s+(?:grind|games?|matches?)\b|\bgrind(?:ing)?\s+(?:for|to)\s+(?:rank|elo|mmr|lp|rr)\b", RegexOptions.IgnoreCase)]
+    // A ranked or competitive grind: "grinding ranked", "queueing comp", "grind to diamond".
+    [GeneratedRegex(@"\b(?:grind(?:s|ed|ing)?|play(?:s|ed|ing)?|queu(?:e|es|ed|ing|eing)|spamm?(?:ing)?|sweat(?:ing)?|tryhard(?:ing)?)\s+(?:some\s+|more\s+)?(?:ranked|comp(?:etitive)?|solo\s*q(?:ueue)?|duo\s*q(?:ueue)?|ladder)\b|\branked\s+(?:grind|games?|matches?)\b|\bgrind(?:ing)?\s+(?:for|to)\s+(?:rank|elo|mmr|lp|rr|iron|bronze|silver|gold|plat(?:inum)?|emerald|diamond|masters?|grandmaster|challenger|champion|immortal|ascendant|radiant)\b", RegexOptions.IgnoreCase)]
     private static partial Regex RankedGrindRegex();
 
     // What bounds that grind to this session: tonight, this match, on stream, till I log off.
@@ -119,7 +119,7 @@ public static partial class MemoryEligibilityGate
     /// the hospital", "moved back to Ohio", "got diagnosed with ADHD", "..., so moved in with my
     /// mom". Third-person verb forms after a break ("and works at") are not taken.
     /// </summary>
-    [GeneratedRegex(@"(?:^|[,;:\u2014]\s*|\b(?:so|then|and\s+now|but\s+now)\s+)(?:(?:just|finally|recently|still|also|currently|now)\s+)?(?:work(?:ed|ing)?\s+(?:at|as|for|in|from)\s+\p{L}|liv(?:e|ed|ing)\s+(?:in|at|near|with)\s+\p{L}|moved\s+(?:to|back\s+to|back\s+home|in\s+with|out\s+of)\b|grew\s+up\s+(?:in|on|with)\s+\p{L}|(?:was\s+)?born\s+(?:in|on)\s+\p{L}|got\s+(?:diagnosed|married|engaged|divorced|promoted|hired|laid\s+off|accepted|adopted|certified|licensed)\b|was\s+(?:diagnosed|adopted|raised|promoted|hired|laid\s+off|accepted)\b|stud(?:y|ied|ying)\s+\p{L}|majoring\s+in\s+\p{L}|volunteer(?:ed|ing)?\s+(?:at|with|for)\s+\p{L}|retired\s+(?:from|last|in|after)\b)", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"(?:^|[,;:\u2014]\s*|\b(?:so|then|and\s+now|but\s+now)\s+)(?:(?:just|finally|recently|still|also|currently|now)\s+)?(?:work(?:ed|ing)?\s+(?:at|as|for|in|from)\s+\p{L}|liv(?:e|ed|ing)\s+(?:in|at|near|with)\s+\p{L}|moved\s+(?:to|back\s+to|back\s+home|in\s+with|out\s+of)\b|grew\s+up\s+(?:in|on|with)\s+\p{L}|(?:was\s+)?born\s+(?:in|on)\s+[\p{L}\d]|got\s+(?:diagnosed|married|engaged|divorced|promoted|hired|laid\s+off|accepted|adopted|certified|licensed)\b|was\s+(?:diagnosed|adopted|raised|promoted|hired|laid\s+off|accepted)\b|stud(?:y|ied|ying)\s+\p{L}|majoring\s+in\s+\p{L}|volunteer(?:ed|ing)?\s+(?:at|with|for)\s+\p{L}|retired\s+(?:from|last|in|after)\b)", RegexOptions.IgnoreCase)]
     private static partial Regex UnauthoredViewerClauseRegex();
 
     // Where the viewer lives or is from: "i live in Leeds", "we moved to Ohio", "i'm based in".
@@ -136,9 +136,9 @@ public static partial class MemoryEligibilityGate
 
     /// <summary>
     /// Who a related person is: "my sister is a nurse", "my dad is from Ohio", "my son Leo is
-    /// autistic", "Sam is my brother".
+    /// autistic", "Sam is my brother", "married to Sam".
     /// </summary>
-    [GeneratedRegex(@"\b(?:my|our)\s+(?:(?:older|younger|little|big|baby|twin|step|half|best|oldest|youngest|eldest|middle)\s+)?(?:mom|mum|dad|mother|father|parents|sisters?|brothers?|wife|husband|partner|girlfriend|boyfriend|fianc[eé]e?|sons?|daughters?|kids?|child|cousins?|uncles?|aunts?|grandma|grandpa|grandmother|grandfather|grandparents|nephews?|nieces?|friends?|bestie|roommates?|housemates?|stepdad|stepmom|in-laws)\s+(?:\p{L}[\p{L}'’-]*\s+)?(?:is|are|['’]s|was|were|works\s+as|became|has\s+been)\s+(?:(?:an?)\s+(?!(?:bit|little|lot)\b)\p{L}|(?:from|in\s+the\s+(?:army|navy|military|air\s+force|marines))\b|(?:autistic|deaf|blind|disabled|nonverbal|adopted|retired|pregnant)\b)|\b\p{L}[\p{L}'’-]+\s+(?:is|['’]s)\s+(?:my|our)\s+(?:(?:older|younger|little|big|baby|twin|step|half|best)\s+)?(?:mom|mum|dad|mother|father|sister|brother|wife|husband|partner|girlfriend|boyfriend|fianc[eé]e?|son|daughter|kid|child|cousin|uncle|aunt|grandma|grandpa|nephew|niece|friend|bestie|roommate|housemate)\b", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"\b(?:my|our)\s+(?:(?:older|younger|little|big|baby|twin|step|half|best|oldest|youngest|eldest|middle)\s+)?(?:mom|mum|dad|mother|father|parents|sisters?|brothers?|wife|husband|partner|girlfriend|boyfriend|fianc[eé]e?|sons?|daughters?|kids?|child|cousins?|uncles?|aunts?|grandma|grandpa|grandmother|grandfather|grandparents|nephews?|nieces?|friends?|bestie|roommates?|housemates?|stepdad|stepmom|in-laws)\s+(?:\p{L}[\p{L}'’-]*\s+)?(?:is|are|['’]s|was|were|works\s+as|became|has\s+been)\s+(?:(?:an?)\s+(?!(?:bit|little|lot)\b)\p{L}|(?:from|in\s+the\s+(?:army|navy|military|air\s+force|marines))\b|(?:autistic|deaf|blind|disabled|nonverbal|adopted|retired|pregnant)\b)|\b(?:married|engaged)\s+to\s+(?!(?:it|this|that|the|my\s+(?:job|work|career))\b)\p{L}|\b\p{L}[\p{L}'’-]+\s+(?:is|['’]s)\s+(?:my|our)\s+(?:(?:older|younger|little|big|baby|twin|step|half|best)\s+)?(?:mom|mum|dad|mother|father|sister|brother|wife|husband|partner|girlfriend|boyfriend|fianc[eé]e?|son|daughter|kid|child|cousin|uncle|aunt|grandma|grandpa|nephew|niece|friend|bestie|roommate|housemate)\b", RegexOptions.IgnoreCase)]
     private static partial Regex RelationshipIdentityRegex();
 
     // A standing attribute of the viewer's own things or body: "my hair is blue", "my knee hurts".
