@@ -126,8 +126,8 @@ public partial class FejdStartup : MonoBehaviour
 public partial class Game : MonoBehaviour
 {
     public static Game? instance;
-    private void Awake() => instance = this;
-    private void OnDestroy() { if (ReferenceEquals(instance, this)) instance = null; }
+    private void Awake() { instance = this; StandInServer.GameStarted(); }
+    private void OnDestroy() { if (ReferenceEquals(instance, this)) { instance = null; StandInServer.GameEnded(); } }
 }
 
 public enum SaveStatusCode { Success, NothingToSave, Failed }

@@ -46,9 +46,9 @@ public sealed class CompositeMemoryExtractionService(LocalRuleMemoryExtractionSe
             // A candidate failing eligibility survives only if it edits an approved memory,
             // carries a transition plan, or is a resolved follow-up.
             if (!eligibilityEvidence.IsUseful && editedExtractedCandidate == null && candidate.TransitionPlan == null && !resolvedFollowUp) continue;
-            bool approvedToolResult = candidate.TransitionPlan is { Kind: MemoryTransitionKind.LifecycleChanged or MemoryTransitionKind.LifecycleRestored };
+            bool approvedToolResult = candidate.TransitionPlan is { Kind: MemoryTransitionKind.Retraction };
             string resolvedEvidence = candidate.ResolvedAntecedent is null ? analysisEvidence : $"{candidate.ResolvedAntecedent} {MemorySemanticIntegrity.CanonicalAssertion(analysisEvidence)}";
-            // Lifecycle tool results skip the entailment check; others must be entailed by one
+            // Retraction plans skip the entailment check; others must be entailed by one
             // segment or by the antecedent-joined evidence.
             if (!approvedToolResult && !proposalEvidence.Any(part => MemorySemanticIntegrity.IsEntailed(candidate.ProposedSummary, part)) && !MemorySemanticIntegrity.IsEntailed(candidate.ProposedSummary, resolvedEvidence)) continue;
             if (!settings.IsAllowed(candidate.Category) || suppressed.Contains(candidate.Category)) continue;

@@ -246,7 +246,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
 
             var candidate = new MemoryCandidate(
                 category, summary, parsed.OriginalWording, evidence, confidence, utility, sensitivity,
-                followUp, followUpDate, parsed.IsInferred, explanation,
+                followUpDate, followUp, parsed.IsInferred, explanation,
                 DuplicateDisposition: DuplicateDisposition.None,
                 ContinuesSourceMessage: prior, SourceTimestamp: context.CurrentTimestamp,
                 TransitionPlan: null, ResolvedAntecedent: quotedSource);

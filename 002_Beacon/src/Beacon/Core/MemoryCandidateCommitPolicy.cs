@@ -35,9 +35,9 @@ public static class MemoryCandidateCommitPolicy
         if (!MemoryCanonicalizer.IsStandalone(candidate.ProposedSummary)) return false;
         var antecedent = candidate.ResolvedAntecedent;
         var proposedAssertion = antecedent is null ? evidence : $"{antecedent} {MemorySemanticIntegrity.CanonicalAssertion(evidence)}";
-        // Remove and RecordFact plans skip the entailment check; all other candidates must be
+        // Retraction plans skip the entailment check; all other candidates must be
         // entailed by some segment or by the antecedent-prefixed assertion.
-        if (candidate.TransitionPlan is not { Kind: MemoryTransitionKind.Remove or MemoryTransitionKind.RecordFact } &&
+        if (candidate.TransitionPlan is not { Kind: MemoryTransitionKind.Retraction } &&
             !decisionParts.Any(part => MemorySemanticIntegrity.IsEntailed(candidate.ProposedSummary, part)) &&
             !MemorySemanticIntegrity.IsEntailed(candidate.ProposedSummary, proposedAssertion)) return false;
         var deterministic = LocalRuleMemoryExtractionService.ClassifyCategory(candidate.ProposedSummary);

@@ -140,8 +140,11 @@ public static partial class MemoryStateTransition
         if (RelationalRoleSwap(clause, awaiting, live) is { } swap) return swap;
 
         var reading = Read(clause);
-        // A hedged detail ("maybe she's 5") settles nothing; an unhedged one refines its target.
+        // An age, name or pronoun-led description refines its target ("she is 5") or corrects it
+        // ("actually his name is Rex"); a hedged one ("maybe she's 5") settles nothing.
         var detail = reading.DetailSlot != MemoryDetailSlot.None
+            && (reading.IsAnaphoric || reading.DetailSlot != MemoryDetailSlot.Description)
+            && reading.Kind is MemoryTransitionKind.None or MemoryTransitionKind.Uncertain or MemoryTransitionKind.Correction
             && !UncertainRegex().IsMatch(LocalRuleMemoryExtractionService.ForMatching(clause));
         var kind = reading.Kind switch
         {
@@ -161,10 +164,10 @@ public static partial class MemoryStateTransition
             if (detail) claims = claims.Where(x => DetailHostCategories.Contains(x.Category) && DetailSubjectFits(clause, x.Text)).ToList();
             if (denial) claims = claims.Where(x => denied.IsSubsetOf(PropositionWords(x.Text))).ToList();
             // The clause's own words first, then the whole evidence, which carries the line an
-            // anaphoric clause points back to; a detail with no words takes its only host.
+            // anaphoric clause points back to; a pronoun-led detail with no words takes its only host.
             return SelectIn(claims, clause, category, reading)
                 ?? (evidence != clause ? SelectIn(claims, evidence, category, reading) : null)
-                ?? (detail && claims.Count == 1 ? claims[0] : null);
+                ?? (detail && reading.IsAnaphoric && claims.Count == 1 ? claims[0] : null);
         }
 
         var target = Target(awaiting);

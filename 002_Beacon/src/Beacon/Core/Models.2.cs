@@ -28,7 +28,7 @@ public enum MemoryApprovalMode { ImmediateOverlay, QuietQueue, BetweenAction, Po
 public enum MemoryDetailSlot { None, Age, Name, Count, Description, Whole }
 public enum MemoryEventContext { RealEvent, MetaDiscussion, Retrospective }
 public enum MemoryUpdateKind { Correction, Reschedule, Cancellation, Supersession }
-public enum MemoryTransitionKind { None, Correction, Reschedule, Replacement, Retraction, Cessation, Completion, Refinement, Uncertain, Remove, RecordFact, LifecycleChanged, LifecycleRestored }
+public enum MemoryTransitionKind { None, Correction, Reschedule, Replacement, Retraction, Cessation, Completion, Refinement, Uncertain }
 public enum MemoryInterpretationTask { InterpretMemoryMessage, ClassifyEventContext, InterpretMemoryUpdate }
 public enum LiveEffectId { ConfettiBurst, HeartRain, MoneyRain, LightningStrike, Glitch, GoldenCelebration, DanceParty, GiftFirework, EmojiRain, VictoryLap, LoveBomb, BirthdayParty, RedAlert, RageMode, AlienMode, IceMode, MainCharacter, Disco, SparkleBurst, WelcomeBack, NewRegularCelebration, MilestoneCelebration }
 public enum LiveEffectMediaKind { Image, AnimatedGif, ShortVideo, Sound }

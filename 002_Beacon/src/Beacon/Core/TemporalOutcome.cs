@@ -14,7 +14,7 @@ public sealed record TemporalOutcome(TemporalReading? Reading, string? Unresolve
     /// Constructed with both properties null, so NeedsClarification is false; callers can test
     /// against this shared instance instead of allocating an empty outcome each time.
     /// </summary>
-    public static readonly TemporalOutcome Nothing = new(null);
+    public static readonly TemporalOutcome Nothing = new(Reading: null);
 
     /// <summary>True when a relative cue was found but could not be resolved
     /// without knowing what the user meant (the "three days" case) — the

@@ -1,0 +1,68 @@
+using System.Text.Json;
+using BeaconHost;
+using ZalraRia.Beacon.Runtime;
+using ZalraRia.Beacon.Secrets;
+using Xunit;
+
+namespace Beacon.Tests;
+
+// The plug-in keeps statics and the stand-ins are one game process: plug-in tests run one at a time.
+[CollectionDefinition("Plugin", DisableParallelization = true)]
+public sealed class PluginCollection { }
+
+[Collection("Plugin")]
+public sealed class StartTests
+{
+    private static readonly Dictionary<string, string> En = JsonSerializer.Deserialize<Dictionary<string, string>>(
+        typeof(BeaconCommand).Assembly.GetManifestResourceStream("Beacon.localization.en.json")!)!;
+
+    // Read while a session runs: the storage line names the store it chose.
+    private static string Status(int servers) =>
+        string.Format(En["cmd_status"], servers, 0, En[SecretStores.StorageLineKey(BeaconSecrets.Store.Backend)]);
+
+    private static string ServersFile(string folder, string text)
+    {
+        string path = Path.Combine(folder, "config", "Cyribex", "beacon", "servers.json");
+        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        File.WriteAllText(path, text);
+        return path;
+    }
+
+    [Fact]
+    public void Fresh_folder_answers_help_and_status()
+    {
+        using Session session = Session.Start();
+        Assert.Contains(En["cmd_help"], session.Run("beacon help"));
+        Assert.Contains(Status(0), session.Run("beacon status"));
+    }
+
+    [Fact]
+    public void Hand_written_servers_json_is_counted()
+    {
+        string folder = Session.NewFolder();
+        ServersFile(folder, """
+            {"servers":[{"name":"Home","address":"127.0.0.1:2456","secretRef":"0123456789abcdef0123456789abcdef"},
+             {"name":"Friends","address":"play.example.org:2457","aliases":["steam:76561198000000001"],
+              "secretRef":"fedcba9876543210fedcba9876543210","default":true}]}
+            """);
+        using Session session = Session.Start(folder);
+        Assert.Contains(Status(2), session.Run("beacon status"));
+    }
+
+    [Fact]
+    public void Broken_servers_json_is_left_untouched_and_logged()
+    {
+        string folder = Session.NewFolder();
+        const string broken = """{"servers":[{"name":"Home","address":""";
+        string path = ServersFile(folder, broken);
+        using (Session session = Session.Start(folder))
+        {
+            Assert.Contains("could not read servers.json (FormatException)", session.Output);
+            Assert.Contains(Status(0), session.Run("beacon status"));
+            session.Run("click Start");
+            session.Run("click Meadworks_Beacon");
+            session.Run("click add");
+        }
+        Assert.Equal(broken, File.ReadAllText(path));
+    }
+}
