@@ -45,7 +45,7 @@ public sealed class ServersTests
     [InlineData("""{"servers":[{"name":" ","address":"a.org:1","secretRef":"0123456789abcdef0123456789abcdef"}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org","secretRef":"0123456789abcdef0123456789abcdef"}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org:1","aliases":["b.org"],"secretRef":"0123456789abcdef0123456789abcdef"}]}""")]
-    [InlineData("""{"servers":[{"name":"A","address":"a.org:1","secretRef":"not-a-reference"}]}""")]
+    [InlineData("""{"servers":[{"name":"A","address":"a.org:1","secretRef":"not a reference"}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org:1","secretRef":"0123456789abcdef0123456789abcdef","default":true},{"name":"B","address":"b.org:1","secretRef":"fedcba9876543210fedcba9876543210","default":true}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org:1","secretRef":"0123456789abcdef0123456789abcdef"},{"name":" a ","address":"b.org:1","secretRef":"fedcba9876543210fedcba9876543210"}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org:1","secretRef":"0123456789abcdef0123456789abcdef"},{"name":"B","address":"A.org:1","secretRef":"fedcba9876543210fedcba9876543210"}]}""")]
