@@ -79,6 +79,21 @@ public sealed class Session : IDisposable
         }
     }
 
+    // The start as its own process (so the plug-in sees these launch arguments too): input piped in, output returned.
+    public static string RunProgram(string input, params string[] args)
+    {
+        var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        start.ArgumentList.Add(typeof(Session).Assembly.Location);
+        foreach (string arg in args) start.ArgumentList.Add(arg);
+        using var process = System.Diagnostics.Process.Start(start)!;
+        Task<string> errors = process.StandardError.ReadToEndAsync();
+        process.StandardInput.Write(input);
+        process.StandardInput.Close();
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        return output + errors.Result;
+    }
+
     // One player action; returns what it printed. All but help, screen and frames are followed by one frame.
     public string Run(string line)
     {

@@ -11,8 +11,10 @@ namespace Beacon.Tests;
 public sealed class PluginCollection { }
 
 [Collection("Plugin")]
-public sealed class StartTests
+public sealed class StartTests : IDisposable
 {
+    private readonly string folder = Session.NewFolder();
+
     private static readonly Dictionary<string, string> En = JsonSerializer.Deserialize<Dictionary<string, string>>(
         typeof(BeaconCommand).Assembly.GetManifestResourceStream("Beacon.localization.en.json")!)!;
 
@@ -20,7 +22,9 @@ public sealed class StartTests
     private static string Status(int servers) =>
         string.Format(En["cmd_status"], servers, 0, En[SecretStores.StorageLineKey(BeaconSecrets.Store.Backend)]);
 
-    private static string ServersFile(string folder, string text)
+    public void Dispose() => Directory.Delete(Path.GetDirectoryName(folder)!, true);
+
+    private string ServersFile(string text)
     {
         string path = Path.Combine(folder, "config", "Cyribex", "beacon", "servers.json");
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
@@ -31,7 +35,7 @@ public sealed class StartTests
     [Fact]
     public void Fresh_folder_answers_help_and_status()
     {
-        using Session session = Session.Start();
+        using Session session = Session.Start(folder);
         Assert.Contains(En["cmd_help"], session.Run("beacon help"));
         Assert.Contains(Status(0), session.Run("beacon status"));
     }
@@ -39,8 +43,7 @@ public sealed class StartTests
     [Fact]
     public void Hand_written_servers_json_is_counted()
     {
-        string folder = Session.NewFolder();
-        ServersFile(folder, """
+        ServersFile("""
             {"servers":[{"name":"Home","address":"127.0.0.1:2456","secretRef":"0123456789abcdef0123456789abcdef"},
              {"name":"Friends","address":"play.example.org:2457","aliases":["steam:76561198000000001"],
               "secretRef":"fedcba9876543210fedcba9876543210","default":true}]}
@@ -52,9 +55,8 @@ public sealed class StartTests
     [Fact]
     public void Broken_servers_json_is_left_untouched_and_logged()
     {
-        string folder = Session.NewFolder();
         const string broken = """{"servers":[{"name":"Home","address":""";
-        string path = ServersFile(folder, broken);
+        string path = ServersFile(broken);
         using (Session session = Session.Start(folder))
         {
             Assert.Contains("could not read servers.json (FormatException)", session.Output);

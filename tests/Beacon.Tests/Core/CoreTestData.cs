@@ -1,0 +1,84 @@
+using Beacon.Core;
+
+namespace Beacon.Tests.Core;
+
+/// <summary>The chat time, viewers and extractor the Core tests share.</summary>
+internal static class CoreTestData
+{
+    // A Monday evening.
+    public static readonly DateTimeOffset Now = new(2026, 12, 14, 18, 0, 0, TimeSpan.Zero);
+
+    public static CompositeMemoryExtractionService Extractor() => new(new LocalRuleMemoryExtractionService(),
+        new AiMemoryExtractionService(new UnconfiguredTextIntelligenceProvider()), new NormalizedMemoryDuplicateDetector());
+
+    public static Task<IReadOnlyList<MemoryCandidate>> ExtractAsync(string line, ViewerProfile? viewer = null, DateTimeOffset? at = null)
+    {
+        viewer ??= new ViewerProfile { DisplayName = "Sam" };
+        var when = at ?? Now;
+        return Extractor().ExtractAsync(new MemoryExtractionContext(viewer, line, [], viewer.Memories, viewer.Suggestions, when, Guid.NewGuid(), when),
+            new MemoryIntelligenceSettings());
+    }
+
+    public static ViewerMemory Memory(MemoryCategory category, string summary, DateTimeOffset? followUpAt = null) =>
+        new() { Category = category, Summary = summary, FollowUpAt = followUpAt, ApprovedAt = Now.AddDays(-2) };
+}
+
+/// <summary>
+/// The repository a caller hands to MemoryWorkflowService, kept in memory: suggestions live on their viewer and
+/// accepting one copies it into a memory. Calls the workflow never makes are not supported.
+/// </summary>
+internal sealed class InMemoryBeaconRepository : IBeaconRepository
+{
+    public List<ViewerProfile> Viewers { get; } = new();
+
+    private MemorySuggestion? Find(Guid creatorId, Guid suggestionId) =>
+        Viewers.Where(v => v.CreatorAccountId == creatorId).SelectMany(v => v.Suggestions).FirstOrDefault(s => s.Id == suggestionId);
+
+    public Task<ViewerProfile?> GetViewerAsync(Guid creatorId, Guid viewerId, CancellationToken cancellationToken = default) =>
+        Task.FromResult(Viewers.FirstOrDefault(v => v.CreatorAccountId == creatorId && v.Id == viewerId));
+
+    public Task AddSuggestionAsync(MemorySuggestion suggestion, CancellationToken cancellationToken = default)
+    {
+        Viewers.First(v => v.Id == suggestion.ViewerProfileId).Suggestions.Add(suggestion);
+        return Task.CompletedTask;
+    }
+
+    public Task UpdateSuggestionAsync(MemorySuggestion suggestion, CancellationToken cancellationToken = default) => Task.CompletedTask;
+
+    public Task UpdateViewerAsync(ViewerProfile viewer, CancellationToken cancellationToken = default) => Task.CompletedTask;
+
+    public Task<MemorySuggestion?> GetSuggestionAsync(Guid creatorId, Guid suggestionId, CancellationToken cancellationToken = default) =>
+        Task.FromResult(Find(creatorId, suggestionId));
+
+    public Task<ViewerMemory?> AcceptSuggestionAsync(Guid creatorId, Guid suggestionId, string? editedSummary, bool retainSourceMessage, CancellationToken cancellationToken = default)
+    {
+        if (Find(creatorId, suggestionId) is not { Status: SuggestionStatus.Pending or SuggestionStatus.Snoozed } suggestion)
+            return Task.FromResult<ViewerMemory?>(null);
+        suggestion.Status = SuggestionStatus.Accepted;
+        var memory = new ViewerMemory
+        {
+            CreatorAccountId = creatorId, ViewerProfileId = suggestion.ViewerProfileId, SourceSuggestionId = suggestion.Id,
+            Category = suggestion.Category, Summary = editedSummary ?? suggestion.ProposedSummary, Details = suggestion.Details,
+            SourceMessage = retainSourceMessage ? suggestion.OriginalSourceMessage : null,
+            FollowUpAt = suggestion.FollowUpAt, ExpiresAt = suggestion.ExpiresAt, ApprovedAt = suggestion.DetectedAt
+        };
+        Viewers.First(v => v.Id == suggestion.ViewerProfileId).Memories.Add(memory);
+        return Task.FromResult<ViewerMemory?>(memory);
+    }
+
+    public Task DenySuggestionAsync(Guid creatorId, Guid suggestionId, CancellationToken cancellationToken = default)
+    {
+        if (Find(creatorId, suggestionId) is { } suggestion) suggestion.Status = SuggestionStatus.Denied;
+        return Task.CompletedTask;
+    }
+
+    public Task<ViewerIdentityMatch?> FindIdentityAsync(Guid creatorId, Platform platform, string stableViewerId, string username, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<ViewerProfile> CreateViewerAsync(ViewerProfile viewer, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task UpdateViewerIdentityAsync(ViewerProfile viewer, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task TouchIdentityAsync(Guid creatorId, Guid identityId, string stableViewerId, string username, string displayName, string? avatarUrl, DateTimeOffset seenAt, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<bool> WasViewerActiveAsync(Guid creatorId, Guid sessionId, Guid viewerId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<bool> WasViewerEventObservedAsync(Guid creatorId, Guid sessionId, Guid viewerId, ChatEventType eventType, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task SaveActivityAsync(ViewerSessionActivity activity, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<DateTimeOffset?> GetLastCardDisplayedAtAsync(Guid creatorId, Guid viewerId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<bool> WasCardDisplayedAsync(Guid creatorId, Guid sessionId, Guid viewerId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+}

@@ -1,0 +1,119 @@
+using Beacon.Core;
+using Xunit;
+using static Beacon.Tests.Core.CoreTestData;
+
+namespace Beacon.Tests.Core;
+
+public sealed class MemoryExtractionTests
+{
+    [Fact]
+    public async Task Chat_lines_become_memory_candidates()
+    {
+        var dog = Assert.Single(await ExtractAsync("my dog Max turned 3 today"));
+        Assert.Equal((MemoryCategory.Pets, "Dog named Max", SensitivityLevel.Normal), (dog.Category, dog.ProposedSummary, dog.SensitivityLevel));
+
+        // The job is a lasting fact: it is followed up on its day and does not expire.
+        var job = Assert.Single(await new LocalRuleMemoryExtractionService().ExtractAsync(
+            new MemoryExtractionContext(new ViewerProfile(), "I start my new job at the bakery next Monday", [], [], [], Now, Guid.NewGuid(), Now),
+            new MemoryIntelligenceSettings()));
+        Assert.Equal(MemoryCategory.Work, job.Category);
+        Assert.Equal(new DateTimeOffset(2026, 12, 21, 0, 0, 0, TimeSpan.Zero), job.FollowUpAt);
+        Assert.Null(job.ExpiresAt);
+
+        Assert.Empty(await ExtractAsync("hey everyone!!"));
+    }
+
+    [Fact]
+    public async Task An_upcoming_event_is_followed_up_on_its_day_and_expires_two_weeks_later()
+    {
+        var game = Assert.Single(await ExtractAsync("got a game next Saturday"));
+        Assert.Equal(MemoryCategory.UpcomingEvents, game.Category);
+        Assert.Equal(new DateTimeOffset(2026, 12, 26, 0, 0, 0, TimeSpan.Zero), game.FollowUpAt);
+        Assert.Equal(game.FollowUpAt!.Value.AddDays(14), game.ExpiresAt);
+    }
+
+    [Fact]
+    public void Eligibility_says_what_is_worth_remembering()
+    {
+        var dog = MemoryEligibilityGate.Evaluate("my dog Max turned 3 today");
+        Assert.True(dog.IsUseful);
+        Assert.Equal(MemorySubjectRole.ViewerRelationship, dog.SubjectRole);
+        Assert.Equal(dog, MemoryEligibilityService.Deterministic.Evaluate("my dog Max turned 3 today"));
+        Assert.False(MemoryEligibilityGate.Evaluate("hey everyone!!").IsUseful);
+    }
+
+    [Theory]
+    [InlineData("I live at 42 Maple Street", SensitivityLevel.Blocked)]
+    [InlineData("my password is hunter2", SensitivityLevel.Blocked)]
+    [InlineData("I was diagnosed with diabetes last year", SensitivityLevel.ReviewRequired)]
+    [InlineData("I had surgery on my knee", SensitivityLevel.ReviewRequired)]
+    [InlineData("my dog Max turned 3 today", SensitivityLevel.Normal)]
+    public void Privacy_classifier_sorts_addresses_and_medical_details(string line, SensitivityLevel expected) =>
+        Assert.Equal(expected, MemoryPrivacyClassifier.Classify(line));
+
+    [Theory]
+    [InlineData("I don't have a dog")]
+    [InlineData("if I had a dog I'd name him Max")]
+    [InlineData("I might get a puppy next month")]
+    public async Task Negated_or_hypothetical_statements_are_not_remembered(string line)
+    {
+        Assert.False(MemoryEligibilityGate.Evaluate(line).IsUseful);
+        Assert.Empty(await ExtractAsync(line));
+    }
+
+    [Fact]
+    public async Task A_blocked_privacy_class_is_never_extracted_and_review_required_is_flagged()
+    {
+        Assert.Empty(await ExtractAsync("I live at 42 Maple Street, my dog Max loves it"));
+        var health = Assert.Single(await ExtractAsync("I was diagnosed with diabetes last year"));
+        Assert.Equal(SensitivityLevel.ReviewRequired, health.SensitivityLevel);
+    }
+
+    [Fact]
+    public void Corrections_are_read_and_matched_to_the_memory_they_update()
+    {
+        var reading = MemoryStateTransition.Read("actually his name is Rex");
+        Assert.Equal((MemoryTransitionKind.Correction, MemoryDetailSlot.Name, "Rex", true), (reading.Kind, reading.DetailSlot, reading.DetailValue, reading.IsRepair));
+        Assert.Equal(MemoryTransitionKind.Retraction, MemoryStateTransition.Read("the interview got cancelled").Kind);
+
+        var denver = Memory(MemoryCategory.BroadLocation, "Lives in Denver");
+        var moved = new MemoryCandidate(MemoryCategory.BroadLocation, "Moved to Austin", "", "I moved to Austin", .9m, .9m, SensitivityLevel.Normal, null, null, false, "");
+        var match = MemoryUpdateDetector.Detect(moved, [denver]);
+        Assert.Equal((denver.Id, MemoryUpdateKind.Supersession), (match!.MemoryId, match.Kind));
+    }
+
+    [Fact]
+    public async Task A_correction_supersedes_the_saved_memory()
+    {
+        var viewer = new ViewerProfile();
+        var max = Memory(MemoryCategory.Pets, "Dog named Max");
+        viewer.Memories.Add(max);
+
+        var rex = Assert.Single(await ExtractAsync("actually his name is Rex", viewer));
+        Assert.Equal(("Dog named Rex", max.Id, MemoryTransitionKind.Correction), (rex.ProposedSummary, rex.RelatedMemoryId, rex.TransitionPlan!.Kind));
+    }
+
+    [Fact]
+    public async Task A_retraction_of_a_saved_event_is_proposed_for_review()
+    {
+        var viewer = new ViewerProfile();
+        var interview = Memory(MemoryCategory.Work, "Has a job interview next Friday", Now.AddDays(11));
+        viewer.Memories.Add(interview);
+
+        var cancelled = Assert.Single(await ExtractAsync("the interview got cancelled", viewer));
+        Assert.Equal((interview.Id, MemoryTransitionKind.Retraction), (cancelled.RelatedMemoryId, cancelled.TransitionPlan!.Kind));
+        Assert.True(MemoryCandidateCommitPolicy.Allows(cancelled, viewer.Memories, MemoryEligibilityService.Deterministic));
+    }
+
+    [Fact]
+    public async Task A_retraction_of_a_pending_suggestion_withdraws_it_without_a_new_one()
+    {
+        var viewer = new ViewerProfile();
+        var pending = new MemorySuggestion { Category = MemoryCategory.Work, ProposedSummary = "Has a job interview next Friday", Status = SuggestionStatus.Pending };
+        viewer.Suggestions.Add(pending);
+
+        var plan = Assert.Single(await ExtractAsync("the interview got cancelled", viewer)).TransitionPlan!;
+        Assert.False(plan.EmitsSuggestion);
+        Assert.Equal([pending.Id], plan.WithdrawSuggestionIds);
+    }
+}
