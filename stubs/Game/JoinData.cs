@@ -84,6 +84,7 @@ public static partial class MultiBackendMatchmaking
     }
 
     internal static string? NameOf(ServerJoinData data) => names.TryGetValue(data, out ServerNameAtTimePoint n) ? n.m_name : null;
+    internal static bool Known(ServerJoinData data, out ServerNameAtTimePoint name) => names.TryGetValue(data, out name);
 }
 
 public static partial class MatchmakingManager

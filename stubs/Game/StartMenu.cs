@@ -132,7 +132,7 @@ public partial class Game : MonoBehaviour
 
 public enum SaveStatusCode { Success, NothingToSave, Failed }
 
-// One saved server list, a file of address lines.
+// One saved server list, a file of address lines; a named server's line adds, tab-separated, when its name was seen and the name.
 public partial class LocalServerList
 {
     private readonly List<ServerJoinData> servers = new();
@@ -143,8 +143,13 @@ public partial class LocalServerList
     {
         this.path = path;
         if (!File.Exists(path)) return;
-        foreach (string line in File.ReadAllLines(path))
-            if (ServerJoinData.TryParse(line, out ServerJoinData data) && !servers.Contains(data)) servers.Add(data);
+        foreach (string[] line in File.ReadAllLines(path).Select(l => l.Split('\t', 3)))
+        {
+            if (!ServerJoinData.TryParse(line[0], out ServerJoinData data) || servers.Contains(data)) continue;
+            servers.Add(data);
+            if (line.Length == 3 && DateTime.TryParse(line[1], null, System.Globalization.DateTimeStyles.RoundtripKind, out DateTime seen))
+                MultiBackendMatchmaking.SetServerName(data, new ServerNameAtTimePoint(line[2], seen));
+        }
     }
 
     public int Count => servers.Count;
@@ -160,7 +165,8 @@ public partial class LocalServerList
         try
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))!);
-            File.WriteAllLines(path, servers.Select(s => s.ToString()));
+            File.WriteAllLines(path, servers.Select(s => MultiBackendMatchmaking.Known(s, out ServerNameAtTimePoint n)
+                ? s + "\t" + n.m_timePoint.ToString("o") + "\t" + n.m_name : s.ToString()));
         }
         catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { return SaveStatusCode.Failed; }
         changed = false;

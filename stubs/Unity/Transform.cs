@@ -19,6 +19,8 @@ namespace UnityEngine
             parent?.children.Add(this);
         }
 
+        public void SetAsLastSibling() { if (parentTransform != null) { parentTransform.children.Remove(this); parentTransform.children.Add(this); } }
+
         // A copy so a child retired while iterating does not break the loop.
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 

@@ -261,6 +261,7 @@ namespace ZalraRia.Cyribex.Crucible.UI
                     rect.gameObject.SetActive(true);
                 }
                 KitAlmanacDialog.Place(rect!, new Vector2(0f, scroll - rowTop), new Vector2(Root.sizeDelta.x, row.Height));
+                rect!.SetAsLastSibling(); // children in row order, top to bottom
                 if (fresh) row.Bind(rect!);
             }
         }
