@@ -245,6 +245,7 @@ internal static partial class BeaconPanel
         RefreshControls();
         if (BeaconServers.List.Count == 0) Message(Ui("empty")); else if (!BeaconServers.Writable) Message(Ui("read_only"));
         else if (!BeaconJoin.Active) Message(Ui("step_aside"));
+        else if (status?.text == Ui("empty")) Message("");
     }
 
     /// <summary>

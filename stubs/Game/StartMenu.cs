@@ -107,6 +107,17 @@ public partial class FejdStartup : MonoBehaviour
         }
     }
 
+    // Host side: the player logs out of the world; the game is back at its start menu, with no error.
+    public bool Logout()
+    {
+        if (Game.instance == null) return false;
+        DestroyImmediate(Game.instance.gameObject);
+        if (ZNet.instance != null) DestroyImmediate(ZNet.instance.gameObject);
+        ZNet.m_connectionStatus = ZNet.ConnectionStatus.None;
+        m_mainMenu.SetActive(true);
+        return true;
+    }
+
     // Without an override the live connection status is shown.
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void ShowConnectError(ZNet.ConnectionStatus statusOverride = ZNet.ConnectionStatus.None)

@@ -24,6 +24,7 @@ public sealed class Session : IDisposable
           password <text>                type at the game's password prompt and submit
           server <address> [password] [noreconnect]   declare a reachable server (again: change its password)
           drop                           drop the current connection
+          leave                          log out of the world, back to the start menu
           select <index>                 select a row of the game's server list
           frames <N>                     let N frames pass (1/60 s each)
           screen                         print what is on screen
@@ -134,6 +135,7 @@ public sealed class Session : IDisposable
                 break;
             case "server": Declare(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
             case "drop": Say(StandInServer.DropConnection() ? "Connection dropped." : "No connection to drop."); break;
+            case "leave": Say(Menu.Logout() ? "Left the world." : "Not in a world."); break;
             case "select":
                 if (ServerListGui.s_instance == null || !int.TryParse(name, out int row)) Say("No server list to select in.");
                 else ServerListGui.s_instance.SetSelectedServer(row);
@@ -147,14 +149,14 @@ public sealed class Session : IDisposable
         return transcript.Since(mark);
     }
 
-    // N frames; while a join waits (connecting), each frame also lets a few milliseconds pass for background reads.
+    // N frames; each lets a millisecond pass for background work (password store), a few while a join waits (connecting).
     public string Frames(int count)
     {
         int mark = transcript.Length;
         for (int i = 0; i < count; i++)
         {
             StandInLoop.Frame();
-            if (ZNet.instance != null && ZNet.GetConnectionStatus() == ZNet.ConnectionStatus.Connecting) Thread.Sleep(5);
+            Thread.Sleep(ZNet.instance != null && ZNet.GetConnectionStatus() == ZNet.ConnectionStatus.Connecting ? 5 : 1);
         }
         return transcript.Since(mark);
     }
@@ -217,7 +219,7 @@ public sealed class Session : IDisposable
     }
 
     private static bool IsAction(string verb) =>
-        new[] { "help", "screen", "frames", "key", "pad", "click", "type", "enter", "password", "server", "drop", "select" }.Contains(verb.ToLowerInvariant());
+        new[] { "help", "screen", "frames", "key", "pad", "click", "type", "enter", "password", "server", "drop", "leave", "select" }.Contains(verb.ToLowerInvariant());
 
     private static (string Head, string Tail) Split(string text)
     {

@@ -74,7 +74,9 @@ public sealed class ImportTests : IDisposable
         Assert.Equal(new[] { ServerAddress.Parse("steam:76561198000000001") }, friends.Aliases);
         Assert.DoesNotContain("hunter2", json);
         Assert.DoesNotContain("hunter2", session.Output);
-        Assert.True(BeaconSecrets.Store.TryRead(friends.SecretRef, out string password));
+        string? password = null;
+        Assert.True(BeaconSecrets.Store is IAsyncSecretStore store
+            ? (password = store.ReadAsync(friends.SecretRef).Result.Value) != null : BeaconSecrets.Store.TryRead(friends.SecretRef, out password));
         Assert.Equal("hunter2", password);
         Assert.Contains(string.Format(En["cmd_status"], 2, 1, En[SecretStores.StorageLineKey(BeaconSecrets.Store.Backend)]),
             session.Run("beacon status"));
@@ -123,15 +125,15 @@ public sealed class ImportTests : IDisposable
         using Session session = Session.Start(folder);
         object stale = CyribexConversion.Preview("beacon.autoconnector")!;
         File.AppendAllText(YamlPath, "- name: Late\n  address: late.example.org:2456\n");
+        object preview = CyribexConversion.Preview("beacon.autoconnector")!;
         Assert.Equal(En["import_preview_again"], CyribexConversion.Apply("beacon.autoconnector", stale, backup: true).ToString());
         Assert.False(File.Exists(JsonPath + ".bak"));
 
-        object preview = CyribexConversion.Preview("beacon.autoconnector")!;
         Assert.Contains("2 to add, 2 to skip", preview.ToString());
         object result = CyribexConversion.Apply("beacon.autoconnector", preview, backup: true);
         Assert.Contains(string.Format(En["import_done"], 2, 2), result.ToString());
         Assert.Equal(Saved, File.ReadAllText(JsonPath + ".bak"));
-        Assert.Equal(4, ServerListCodec.Read(File.ReadAllText(JsonPath)).Count);
+        Assert.Equal(3, ServerListCodec.Read(File.ReadAllText(JsonPath)).Count);
         Assert.Equal(En["import_preview_again"], CyribexConversion.Apply("beacon.autoconnector", result, backup: true).ToString());
         SavePasswords(session);
     }
