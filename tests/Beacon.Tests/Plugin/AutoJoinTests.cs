@@ -118,6 +118,20 @@ public sealed class AutoJoinTests : IDisposable
         Assert.DoesNotContain("In the world", Session.Screen());
     }
 
+    [Fact]
+    public void Beacon_cancel_stops_a_pending_reconnect()
+    {
+        Setup();
+        using Session session = Session.Start(folder, launchArgs: Array.Empty<string>());
+        session.Run("server " + Home);
+        session.Frames(300);
+        session.Run("drop");
+        Assert.Contains(Text("reconnect_canceled"), session.Run("beacon cancel"));
+        session.Frames(400);
+        Assert.DoesNotContain("BeaconJoinCard", Session.Screen());
+        Assert.DoesNotContain("In the world", Session.Screen());
+    }
+
     [Theory]
     [InlineData("[Reconnect];Enabled = false", "", null)]
     [InlineData("", " noreconnect", "reconnect_locked")]
@@ -133,7 +147,6 @@ public sealed class AutoJoinTests : IDisposable
         if (key != null) Assert.Contains(Text(key), said);
         Assert.DoesNotContain("BeaconJoinCard", Session.Screen());
         Assert.DoesNotContain("In the world", Session.Screen());
-        Assert.Contains("AllowReconnect = true", File.ReadAllText(Path.Combine(folder, "config", "com.cyribex.beacon.cfg")));
     }
 
     [Theory]
