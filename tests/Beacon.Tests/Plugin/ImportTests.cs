@@ -93,7 +93,7 @@ public sealed class ImportTests : IDisposable
         if (change != "no preview") session.Run("beacon import preview");
         if (change == "yaml edited") File.AppendAllText(YamlPath, "- name: Late\n  address: late.example.org:2456\n");
         if (change == "list changed")
-            foreach (string action in new[] { "click Start", "click Meadworks_Beacon", "click add", "type name Lan", "type address 10.0.0.5:2456", "click Save" })
+            foreach (string action in new[] { "click Start", "click Meadworks_Beacon", "click add", "type name Lan", "type address 127.0.0.5:2456", "click Save" })
                 session.Run(action);
         if (change == "applied already") { session.Run("beacon import apply"); SavePasswords(session); }
         string json = File.ReadAllText(JsonPath);

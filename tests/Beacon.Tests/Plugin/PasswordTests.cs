@@ -30,7 +30,7 @@ public sealed class PasswordTests : IDisposable
     private static bool InWorld => Game.instance != null;
     private static bool Asked => ZNet.instance?.InPasswordDialog() == true;
     private static bool NeverAsked => ZNet.instance?.m_passwordDialog == null;
-    private static bool Offered => Session.Screen().Contains(string.Format(En["offer_save"], "10.0.0.9:2456"));
+    private static bool Offered => Session.Screen().Contains(string.Format(En["offer_save"], "127.0.0.9:2456"));
     private static string Saved(string name) => string.Format(En["password_saved"], name);
     private static string Status(int servers, int stored) =>
         string.Format(En["cmd_status"], servers, stored, En[SecretStores.StorageLineKey(BeaconSecrets.Store.Backend)]);
@@ -109,13 +109,13 @@ public sealed class PasswordTests : IDisposable
         Assert.DoesNotContain(Saved("Home"), session.Output);
     }
 
-    // Joins the unsaved 10.0.0.9:2456 from the game's own list, types its password, leaves: the offer shows on the menu.
+    // Joins the unsaved 127.0.0.9:2456 from the game's own list, types its password, leaves: the offer shows on the menu.
     private static void JoinUnsavedAndLeave(Session session)
     {
-        session.Run("server 10.0.0.9:2456 other");
+        session.Run("server 127.0.0.9:2456 other");
         session.Run("click Start");
         session.Run("click AddServer");
-        session.Run("type AddServerDialogInput 10.0.0.9:2456");
+        session.Run("type AddServerDialogInput 127.0.0.9:2456");
         session.Run("click AddServerDialogOk");
         session.Run("select 1");
         Join(session, "click JoinGame");
@@ -133,10 +133,10 @@ public sealed class PasswordTests : IDisposable
         Assert.True(Offered);
         Assert.Equal("typed " + SecretRedactor.Mask, BeaconSecrets.Redactor.Clean("typed other"));
         session.Run("click OfferSave");
-        Until(session, () => Session.Screen().Contains(Saved("10.0.0.9:2456")));
+        Until(session, () => Session.Screen().Contains(Saved("127.0.0.9:2456")));
         Assert.Equal("typed other", BeaconSecrets.Redactor.Clean("typed other"));
         Assert.Contains(Status(2, 1), session.Run("beacon status"));
-        Join(session, "beacon join 10.0.0.9:2456");
+        Join(session, "beacon join 127.0.0.9:2456");
         Assert.True(InWorld && NeverAsked);
     }
 

@@ -58,7 +58,7 @@ public sealed class ServersTests
     [InlineData("PlayFab:AbC-1_2.x", AddressKind.PlayFab, "playfab:AbC-1_2.x")]
     [InlineData("[0:0:0:0:0:0:0:1]:2456", AddressKind.Lan, "[::1]:2456")]
     [InlineData("Play.Example.ORG:2457", AddressKind.Lan, "play.example.org:2457")]
-    [InlineData("10.0.0.5:65535", AddressKind.Lan, "10.0.0.5:65535")]
+    [InlineData("127.0.0.5:65535", AddressKind.Lan, "127.0.0.5:65535")]
     public void Address_text_forms_are_canonical(string text, AddressKind kind, string canonical)
     {
         ServerAddress address = ServerAddress.Parse(text);
@@ -83,7 +83,7 @@ public sealed class ServersTests
     [InlineData("example.org:65536")]
     [InlineData(":2456")]
     [InlineData("::1:2456")]
-    [InlineData("[10.0.0.1]:2456")]
+    [InlineData("[127.0.0.1]:2456")]
     [InlineData("[::1]")]
     [InlineData("bad host:2456")]
     [InlineData("steam:0")]
