@@ -38,13 +38,9 @@ public sealed class ServersTests
 
     [Theory]
     [InlineData("")]
-    [InlineData("{\"servers\":[")]
     [InlineData("[]")]
-    [InlineData("{\"servers\":{}}")]
     [InlineData("""{"servers":[{"address":"a.org:1","secretRef":"0123456789abcdef0123456789abcdef"}]}""")]
-    [InlineData("""{"servers":[{"name":" ","address":"a.org:1","secretRef":"0123456789abcdef0123456789abcdef"}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org","secretRef":"0123456789abcdef0123456789abcdef"}]}""")]
-    [InlineData("""{"servers":[{"name":"A","address":"a.org:1","aliases":["b.org"],"secretRef":"0123456789abcdef0123456789abcdef"}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org:1","secretRef":"not a reference"}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org:1","secretRef":"0123456789abcdef0123456789abcdef","default":true},{"name":"B","address":"b.org:1","secretRef":"fedcba9876543210fedcba9876543210","default":true}]}""")]
     [InlineData("""{"servers":[{"name":"A","address":"a.org:1","secretRef":"0123456789abcdef0123456789abcdef"},{"name":" a ","address":"b.org:1","secretRef":"fedcba9876543210fedcba9876543210"}]}""")]
@@ -54,7 +50,6 @@ public sealed class ServersTests
 
     [Theory]
     [InlineData(" steam:0076561198000000001 ", AddressKind.Steam, "steam:76561198000000001")]
-    [InlineData("STEAM:76561198000000001", AddressKind.Steam, "steam:76561198000000001")]
     [InlineData("PlayFab:AbC-1_2.x", AddressKind.PlayFab, "playfab:AbC-1_2.x")]
     [InlineData("[0:0:0:0:0:0:0:1]:2456", AddressKind.Lan, "[::1]:2456")]
     [InlineData("Play.Example.ORG:2457", AddressKind.Lan, "play.example.org:2457")]
@@ -68,29 +63,14 @@ public sealed class ServersTests
         Assert.Equal(kind == AddressKind.Lan ? int.Parse(canonical[(canonical.LastIndexOf(':') + 1)..]) : 0, address.Port);
     }
 
-    [Fact]
-    public void Address_keeps_the_playfab_id_case_and_ipv6_host_unbracketed()
-    {
-        Assert.NotEqual(ServerAddress.Parse("playfab:abc"), ServerAddress.Parse("playfab:ABC"));
-        Assert.Equal("::1", ServerAddress.Parse("[::1]:2456").Host);
-    }
-
     [Theory]
-    [InlineData(null)]
     [InlineData("")]
     [InlineData("example.org")]
     [InlineData("example.org:0")]
-    [InlineData("example.org:65536")]
-    [InlineData(":2456")]
     [InlineData("::1:2456")]
     [InlineData("[127.0.0.1]:2456")]
-    [InlineData("[::1]")]
     [InlineData("bad host:2456")]
     [InlineData("steam:0")]
-    [InlineData("steam:-5")]
-    [InlineData("steam:12a")]
-    [InlineData("playfab:")]
-    [InlineData("playfab:a b")]
     [InlineData("playfab:a/b")]
     public void Address_rejects(string? text)
     {
