@@ -11,15 +11,14 @@ namespace BepInEx.Logging
         public ManualLogSource(string sourceName) { SourceName = sourceName; }
         public string SourceName { get; }
 
-        // Host side: every line written so far, in order, and whether lines also go to standard output.
+        // Host side: every line written so far, in order; each also goes to standard output.
         public static IReadOnlyList<string> Lines => lines;
-        public static bool Echo { get; set; } = true;
 
         public void Log(LogLevel level, object data)
         {
             string line = $"[{level,-7}:{SourceName,10}] {data}";
             lines.Add(line);
-            if (Echo) System.Console.WriteLine(line);
+            System.Console.WriteLine(line);
         }
 
         public void LogError(object data) => Log(LogLevel.Error, data);

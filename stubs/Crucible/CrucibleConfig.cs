@@ -109,10 +109,5 @@ namespace ZalraRia.Cyribex.Crucible
             tracked[entry] = (owner, scope, acceptUnawareMaster);
 
         public static void Untrack(ConfigEntryBase entry) => tracked.Remove(entry);
-
-        public static bool IsBlocked(ConfigEntryBase entry) => tracked.TryGetValue(entry, out var option) &&
-            CyribexAuthority.Decide(option.Owner, option.Scope, option.AcceptUnawareMaster).Source is ConfigValueSource.Server or ConfigValueSource.UnawareMaster;
-
-        public static IEnumerable<ConfigEntryBase> Blocked => tracked.Keys.Where(IsBlocked).ToList();
     }
 }

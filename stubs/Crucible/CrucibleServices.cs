@@ -144,7 +144,6 @@ namespace ZalraRia.Cyribex.Crucible
             return new Unregister(registration);
         }
 
-        public static IReadOnlyCollection<ConversionRegistration> Registered => registered.Values;
 
         // Host/test side: the preview document, or null when there is nothing of the other mod's to convert.
         public static object? Preview(string id)

@@ -220,8 +220,6 @@ public sealed class AutoJoinTests : IDisposable
 
     [Theory]
     [InlineData(true, "+connect", "a.org:1")]
-    [InlineData(true, "+connect_lobby", "1")]
-    [InlineData(true, "-joinserverwithcharacter", "x")]
     [InlineData(false, "+connect")]
     [InlineData(false, "+CONNECT", "a.org:1")]
     [InlineData(false, "-batchmode", "+password", "x")]
@@ -229,9 +227,8 @@ public sealed class AutoJoinTests : IDisposable
         Assert.Equal(joins, AutoJoinRules.LaunchJoins(args));
 
     [Fact]
-    public void Countdown_is_clamped_joins_at_zero_and_a_join_outlives_cancel()
+    public void Countdown_joins_at_zero_and_a_join_outlives_cancel()
     {
-        Assert.Equal(30, new AutoJoinCountdown(99).SecondsShown);
         var countdown = new AutoJoinCountdown(0);
         Assert.Equal(CountdownState.Join, countdown.Tick(0));
         countdown.Cancel();

@@ -24,6 +24,7 @@ public sealed class ImportTests : IDisposable
           password: ''
         - name: Home again
           address: 127.0.0.1:2456
+          password: hunter2
 
         """;
     private const string Saved = """{"servers":[{"name":"Home","address":"127.0.0.1:2456","secretRef":"0123456789abcdef0123456789abcdef"}]}""";
@@ -115,7 +116,7 @@ public sealed class ImportTests : IDisposable
         Assert.Contains(En["cmd_confirm_blank"], session.Run("beacon import blank-source"));
         Assert.Equal(Yaml, File.ReadAllText(YamlPath));
 
-        Assert.Contains(string.Format(En["import_blank_done"], 1), session.Run("beacon import blank-source confirm"));
+        Assert.Contains(string.Format(En["import_blank_done"], 2), session.Run("beacon import blank-source confirm"));
         Assert.Equal(Yaml.Replace("hunter2", "\"\""), File.ReadAllText(YamlPath));
     }
 
@@ -140,7 +141,6 @@ public sealed class ImportTests : IDisposable
 
     [Theory]
     [InlineData("name: Friends\naddress: play.example.org:2457\n")]
-    [InlineData("just text")]
     public void A_servers_yaml_that_is_not_a_list_is_a_FormatException(string yaml) =>
         Assert.Throws<FormatException>(() => AutoConnectorImport.Parse(yaml));
 

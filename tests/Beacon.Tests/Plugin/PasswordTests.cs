@@ -67,6 +67,7 @@ public sealed class PasswordTests : IDisposable
         using Session session = Start("pw1");
         Join(session);
         Assert.Equal(skipPrompt, InWorld && NeverAsked);
+        Assert.Equal(!skipPrompt, Asked);
         Assert.Null(FejdStartup.ServerPassword);
     }
 

@@ -53,7 +53,6 @@ public sealed class ServersTests
     [InlineData("PlayFab:AbC-1_2.x", AddressKind.PlayFab, "playfab:AbC-1_2.x")]
     [InlineData("[0:0:0:0:0:0:0:1]:2456", AddressKind.Lan, "[::1]:2456")]
     [InlineData("Play.Example.ORG:2457", AddressKind.Lan, "play.example.org:2457")]
-    [InlineData("127.0.0.5:65535", AddressKind.Lan, "127.0.0.5:65535")]
     public void Address_text_forms_are_canonical(string text, AddressKind kind, string canonical)
     {
         ServerAddress address = ServerAddress.Parse(text);

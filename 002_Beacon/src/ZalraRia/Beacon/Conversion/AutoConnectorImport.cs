@@ -103,7 +103,7 @@ namespace ZalraRia.Beacon.Conversion
         public static string BlankPasswords(string yaml, out int changed)
         {
             List<YamlScalarNode> passwords = Servers(yaml).Select(s => Field(s, "password")).OfType<YamlScalarNode>()
-                .Where(p => !string.IsNullOrEmpty(Value(p))).Distinct().OrderByDescending(p => p.Start.Index).ToList();
+                .Where(p => !string.IsNullOrEmpty(Value(p))).DistinctBy(p => p.Start.Index).OrderByDescending(p => p.Start.Index).ToList();
             var text = new StringBuilder(yaml);
             foreach (YamlScalarNode password in passwords)
             {
