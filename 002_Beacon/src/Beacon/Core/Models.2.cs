@@ -36,7 +36,7 @@ public enum LiveEffectStatus { Active, Queued, Completed, Cancelled }
 public enum LiveEffectTriggerSource { Manual, Gift, SpecificGift, GiftValue, Follow, Share, Subscription, FirstAppearance, BecameRegular, ReturnedAfterDays, LiveMilestone }
 public enum LiveEffectsOrientation { Landscape, Portrait }
 public enum LiveEffectsExperimentEvent { PageOpened, OverlaySetupCompleted, EffectTested, EffectAdded, EffectEnabled, EffectFired, EffectDisabled, EffectRemoved, StopAllUsed }
-public enum MemoryCategory { Work, Education, Family, Pets, Hobbies, Goals, Milestones, UpcomingEvents, Preferences, BroadLocation, Other, Food, Music, Games, Health, Birthday, Activity, Relationship, Travel, Friends, Dislikes, LifeUpdate, LikesAndDislikes, PersonalDetails, FunEvents, CatchphrasesAndInsideJokes, ImportantNotes }
+public enum MemoryCategory { Work, Education, Family, Pets, Hobbies, Goals, Milestones, UpcomingEvents, Preferences, BroadLocation, Other, Food, Music, Games, Health, Birthday, Activity, Relationship, Travel, Friends, Dislikes, LifeUpdate }
 
 public enum ViewerHudBlock { Avatar, DisplayName, Username, ViewerStatus, FavoriteVipBadge, ImportantReminder, SuggestedFollowUp, SuggestedResponse, UpcomingEvent, OngoingStory, Birthdays, Pets, Work, School, Hobbies, Goals, Family, BroadLocation, ManualNotes, OtherApprovedMemories, LastSeen, FirstSeen, SessionsSeen, CommentCount, SupporterStatus }
 public enum ViewerHudFactCategory { Identity, LastSeen, SessionCount, Reminders, Birthdays, UpcomingEvents, OngoingStories, Work, School, Pets, Hobbies, Goals, Family, Location, ManualNotes, SuggestedFollowUp, SuggestedResponse }

@@ -80,7 +80,7 @@ public sealed class ViewerCardRelevanceRanker : IViewerCardRelevanceRanker
             return 8_000 + recency;
         if (memory.Category is MemoryCategory.Milestones)
             return 7_000 + recency;
-        if (memory.Category is MemoryCategory.LikesAndDislikes or MemoryCategory.PersonalDetails or MemoryCategory.FunEvents or MemoryCategory.CatchphrasesAndInsideJokes or MemoryCategory.ImportantNotes)
+        if (MemorySubjects.Bucket(memory.Category) is MemoryCategory.Preferences)
             return 5_000 + recency;
         return 1_000 + recency;
     }
