@@ -130,11 +130,6 @@ public sealed class ServerList
     /// </summary>
     public ServerEntry Restore(ServerRemoval removal)
     {
-        if (removal == null)
-        {
-            throw new ArgumentNullException(nameof(removal));
-        }
-
         var entry = removal.Entry;
         return Put(Math.Min(removal.Index, entries.Count),
             Make(null, entry.Name, entry.Address, entry.Aliases, entry.SecretRef, entry.IsDefault && Default == null));
@@ -181,10 +176,6 @@ public sealed class ServerList
         }
 
         var others = (aliases ?? []).ToList();
-        if (others.Contains(null!))
-        {
-            throw new ArgumentException("An alias is missing.", nameof(aliases));
-        }
 
         // An alias repeating the main address or another alias adds nothing and is dropped.
         others = others.Distinct().Where(a => a != address).ToList();
