@@ -68,4 +68,17 @@ public sealed class StartTests : IDisposable
         }
         Assert.Equal(broken, File.ReadAllText(path));
     }
+
+    // The other launcher installed beside Beacon: the join module steps aside, once reported through Crucible.
+    [Fact]
+    public void Join_module_steps_aside_when_the_other_launcher_is_installed()
+    {
+        ServersFile("""{"servers":[{"name":"Home","address":"127.0.0.1:2456","secretRef":"0123456789abcdef0123456789abcdef"}]}""");
+        string output = Session.RunProgram("beacon join Home\nframes 2\nscreen\n",
+            "--bepinex", folder, "--installed", "ExampleAuthor.Autoconnect=AutoConnector");
+        string stepAside = string.Format(En["step_aside_join"], "AutoConnector");
+        Assert.Contains("> beacon join Home\n" + stepAside, output.Replace("\r", ""));
+        Assert.DoesNotContain(string.Format(En["cmd_join_started"], "Home"), output);
+        Assert.Contains("Notice: Beacon: " + stepAside, output);
+    }
 }
