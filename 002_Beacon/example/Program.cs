@@ -16,7 +16,8 @@ Console.WriteLine($"Said at:     {at:yyyy-MM-dd HH:mm zzz} ({at:dddd})");
 Console.WriteLine($"Eligibility: {(eligibility.IsUseful ? "worth remembering" : "not remembered")} ({eligibility.Reason})");
 Console.WriteLine($"Privacy:     {MemoryPrivacyClassifier.Classify(line)}");
 
-var time = TemporalResolver.Read(line, at, TimeZoneInfo.Utc);
+// The day is read in the time's own offset, as the extractor below reads it.
+var time = TemporalResolver.Read(line, at, TimeZoneInfo.CreateCustomTimeZone("said", at.Offset, "said", "said"));
 Console.WriteLine(time.Reading is { } reading
     ? $"Time phrase: \"{reading.SourceExpression}\" -> {reading.StartsOn:yyyy-MM-dd}{(reading.EndsOn != reading.StartsOn ? $" to {reading.EndsOn:yyyy-MM-dd}" : "")} ({reading.Precision}, confidence {reading.Confidence:0.##})"
     : time.NeedsClarification ? $"Time phrase: \"{time.UnresolvedExpression}\" cannot be placed on a day" : "Time phrase: none");

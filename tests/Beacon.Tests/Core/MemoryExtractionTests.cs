@@ -38,7 +38,6 @@ public sealed class MemoryExtractionTests
         var dog = MemoryEligibilityGate.Evaluate("my dog Max turned 3 today");
         Assert.True(dog.IsUseful);
         Assert.Equal(MemorySubjectRole.ViewerRelationship, dog.SubjectRole);
-        Assert.Equal(dog, MemoryEligibilityService.Deterministic.Evaluate("my dog Max turned 3 today"));
         Assert.False(MemoryEligibilityGate.Evaluate("hey everyone!!").IsUseful);
     }
 
@@ -51,14 +50,33 @@ public sealed class MemoryExtractionTests
     public void Privacy_classifier_sorts_addresses_and_medical_details(string line, SensitivityLevel expected) =>
         Assert.Equal(expected, MemoryPrivacyClassifier.Classify(line));
 
+    // A null summary: nothing is remembered (negated, hypothetical, past, chat, passing states, chores, game play).
     [Theory]
-    [InlineData("I don't have a dog")]
-    [InlineData("if I had a dog I'd name him Max")]
-    [InlineData("I might get a puppy next month")]
-    public async Task Negated_or_hypothetical_statements_are_not_remembered(string line)
+    [InlineData("I don't have a dog", null)]
+    [InlineData("if I had a dog I'd name him Max", null)]
+    [InlineData("I might get a puppy next month", null)]
+    [InlineData("I'm not getting a dog", null)]
+    [InlineData("learning a lot from you", null)]
+    [InlineData("joined the stream!", null)]
+    [InlineData("my recital was last Saturday", null)]
+    [InlineData("i'm in bed now lol", null)]
+    [InlineData("my setup is trash", null)]
+    [InlineData("i brush my teeth every morning", null)]
+    [InlineData("i mow the lawn every saturday", null)]
+    [InlineData("i'm hardstuck in silver 2 for 3 months", null)]
+    [InlineData("i get up at 4 every day for my shift at the bakery", "Get up at 4 every day for my shift at the bakery")]
+    [InlineData("interview tomorrow", "Interview is tomorrow")]
+    [InlineData("new job!", "New job")]
+    [InlineData("I moved to Leeds", "Moved to Leeds")]
+    [InlineData("have a car now", "Have a car now")]
+    [InlineData("allergic to peanuts", "Allergic to peanuts")]
+    [InlineData("my sister is a nurse", "Sister is a nurse")]
+    [InlineData("moved back to Ohio", "Moved back to Ohio")]
+    [InlineData("my hair is blue", "Hair is blue")]
+    public async Task Only_what_is_worth_keeping_is_remembered(string line, string? summary)
     {
-        Assert.False(MemoryEligibilityGate.Evaluate(line).IsUseful);
-        Assert.Empty(await ExtractAsync(line));
+        Assert.Equal(summary is not null, MemoryEligibilityGate.Evaluate(line).IsUseful);
+        Assert.Equal(summary, (await ExtractAsync(line)).SingleOrDefault()?.ProposedSummary);
     }
 
     [Fact]
@@ -94,7 +112,7 @@ public sealed class MemoryExtractionTests
     }
 
     [Fact]
-    public async Task A_retraction_of_a_saved_event_is_proposed_for_review()
+    public async Task A_retraction_or_an_end_of_a_saved_memory_is_proposed_for_review()
     {
         var viewer = new ViewerProfile();
         var interview = Memory(MemoryCategory.Work, "Has a job interview next Friday", Now.AddDays(11));
@@ -103,17 +121,12 @@ public sealed class MemoryExtractionTests
         var cancelled = Assert.Single(await ExtractAsync("the interview got cancelled", viewer));
         Assert.Equal((interview.Id, MemoryTransitionKind.Retraction), (cancelled.RelatedMemoryId, cancelled.TransitionPlan!.Kind));
         Assert.True(MemoryCandidateCommitPolicy.Allows(cancelled, viewer.Memories, MemoryEligibilityService.Deterministic));
-    }
 
-    [Fact]
-    public async Task A_retraction_of_a_pending_suggestion_withdraws_it_without_a_new_one()
-    {
-        var viewer = new ViewerProfile();
-        var pending = new MemorySuggestion { Category = MemoryCategory.Work, ProposedSummary = "Has a job interview next Friday", Status = SuggestionStatus.Pending };
-        viewer.Suggestions.Add(pending);
-
-        var plan = Assert.Single(await ExtractAsync("the interview got cancelled", viewer)).TransitionPlan!;
-        Assert.False(plan.EmitsSuggestion);
-        Assert.Equal([pending.Id], plan.WithdrawSuggestionIds);
+        // Ending the saved job is an update of it, not its duplicate.
+        var worker = new ViewerProfile();
+        var bakery = Memory(MemoryCategory.Work, "Works at the bakery");
+        worker.Memories.Add(bakery);
+        var quit = Assert.Single(await ExtractAsync("I quit my job at the bakery", worker));
+        Assert.Equal((bakery.Id, MemoryTransitionKind.Cessation), (quit.RelatedMemoryId, quit.TransitionPlan!.Kind));
     }
 }

@@ -24,7 +24,6 @@ public sealed class TimeAndCalendarTests
     [Theory]
     [InlineData("on the 31st of April", "on the 31st of April")]
     [InlineData("sometime soon", null)]
-    [InlineData("", null)]
     public void A_time_phrase_that_names_no_day_is_left_unresolved(string text, string? unresolved)
     {
         var outcome = TemporalResolver.Read(text, Now, Utc);

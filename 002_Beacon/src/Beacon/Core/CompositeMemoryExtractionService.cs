@@ -65,7 +65,7 @@ public sealed class CompositeMemoryExtractionService(LocalRuleMemoryExtractionSe
             IReadOnlyList<MemorySuggestion> plannedSuggestions = plan == null ? context.ExistingSuggestions : [.. context.ExistingSuggestions.Where(x => !plan.WithdrawSuggestionIds.Contains(x.Id))];
             // Continuations are compared only against approved memories, not pending suggestions.
             DuplicateDetectionResult duplicate = safe.ContinuesSourceMessage == null ? duplicateDetector.Detect(safe, context.ApprovedMemories, plannedSuggestions) : duplicateDetector.Detect(safe, context.ApprovedMemories, []);
-            if (duplicate.Disposition == DuplicateDisposition.Duplicate) continue;
+            if (duplicate.Disposition == DuplicateDisposition.Duplicate && (plan?.UpdateMemoryId is not { } updated || duplicate.RelatedMemoryId != updated)) continue;
             safe = safe with { DuplicateDisposition = duplicate.Disposition, RelatedMemoryId = duplicate.RelatedMemoryId };
             // The duplicate detector's related memory wins; otherwise the plan's target, then an
             // update match, supplies it.

@@ -257,7 +257,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
             if (plan is null)
             {
                 var reading = MemoryStateTransition.Read(rawClause);
-                // Without a matching prior memory, a repair, clear or supersede marker is dropped
+                // Without a matching prior memory, a repair, retraction or replacement marker is dropped
                 // unless its clause is an independent, first-person or speaker-owned assertion. A
                 // bare "actually no" then clears nothing.
                 if ((reading.IsRepair || reading.Kind is MemoryTransitionKind.Retraction or MemoryTransitionKind.Replacement) &&
@@ -266,7 +266,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
                     !MemoryEligibilityGate.IsSpeakerOwnClause(clause))
                     continue;
             }
-            // During a continuation with no plan, a clause that only adds an independent detail is
+            // During a continuation with no plan, a clause that only adds a pronoun-led detail is
             // dropped, because it refers to the prior line rather than asserting something new.
             if (plan is null && prior is not null && MemoryStateTransition.DetailOf(rawClause) is { Slot: not MemoryDetailSlot.None, Anaphoric: true })
                 continue;

@@ -885,8 +885,8 @@ public static partial class MemoryEligibilityGate
                              !thirdPartyPossessiveSubject &&
                              (establishedTemporalEvidence || responsibilityState));
 
-        // The order sets the precedence: Relationship comes before Viewer, which comes before
-        // SharedPlan. The role is recorded only when a later branch accepts the message.
+        // The order sets the precedence: ViewerRelationship comes before Viewer, which comes before
+        // ImplicitViewer. The role is recorded only when a later branch accepts the message.
         var subjectRole = relationshipGate
             ? MemorySubjectRole.ViewerRelationship
             : establishedViewerFact

@@ -269,7 +269,7 @@ public static partial class MemoryEligibilityGate
     private static partial Regex ReportedSpeechGateRegex();
 
     // Grammatical negation/absence of the held/continued state. Expanded beyond do/don't/doesn't / never/cannot so the first-person exclusion also holds for did not / could not / won't / wouldn't.
-    [GeneratedRegex(@"\b(?:(?:do|does|did)\s+not|don['’]?t|doesn['’]?t|didn['’]?t|(?:am|is|are|was|were)\s+not|isn['’]?t|aren['’]?t|wasn['’]?t|weren['’]?t|haven['’]?t|hasn['’]?t|hadn['’]?t|can['’]?t\s+(?!stand\b)|cannot\s+(?!stand\b)|won['’]?t|wouldn['’]?t|couldn['’]?t|shouldn['’]?t|never|not\s+(?:going|planning|working|living|studying|having|owning)|no\s+longer)\b", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"\b(?:(?:do|does|did)\s+not|don['’]?t|doesn['’]?t|didn['’]?t|(?:am|is|are|was|were)\s+not|(?:i['’]?m|we['’]re)\s+not|isn['’]?t|aren['’]?t|wasn['’]?t|weren['’]?t|haven['’]?t|hasn['’]?t|hadn['’]?t|can['’]?t\s+(?!stand\b)|cannot\s+(?!stand\b)|won['’]?t|wouldn['’]?t|couldn['’]?t|shouldn['’]?t|never|not\s+(?:going|planning|working|living|studying|having|owning)|no\s+longer)\b", RegexOptions.IgnoreCase)]
     private static partial Regex GrammaticalNegationGateRegex();
 
     // A condition (if I / if we / if they) names an alternative, not the speaker's present state.

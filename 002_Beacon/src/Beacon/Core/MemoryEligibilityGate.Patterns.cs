@@ -18,7 +18,7 @@ public static partial class MemoryEligibilityGate
     [GeneratedRegex("^(?:" + ElidedElapsedSpanFragment + ")", RegexOptions.IgnoreCase)]
     private static partial Regex ElidedElapsedSpanRegex();
 
-    [GeneratedRegex("^(?:" + ElidedChangeOfStateFragment + ")", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"^(?!\p{L}+\s+the\s+(?:stream|chat|live)\b)(?:" + ElidedChangeOfStateFragment + ")", RegexOptions.IgnoreCase)]
     private static partial Regex ElidedChangeOfStateRegex();
 
     [GeneratedRegex("^(?:" + ElidedPossessionFragment + ")", RegexOptions.IgnoreCase)]
@@ -30,7 +30,7 @@ public static partial class MemoryEligibilityGate
     /// <summary>
     /// A future time word anywhere in the text ("tomorrow", "next monday", "in two weeks", "may").
     /// </summary>
-    [GeneratedRegex(@"\b" + FutureAnchorFragment + @"\b", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"\b(?<!\b(?:last|past)\s+)" + FutureAnchorFragment + @"\b", RegexOptions.IgnoreCase)]
     private static partial Regex FutureTimeAnchorRegex();
 
     // Career, school, medical and life occasions worth asking about afterwards.
@@ -43,7 +43,7 @@ public static partial class MemoryEligibilityGate
 
     /// <summary>
     /// A first-person frame for something coming up ("i start my new job", "we're flying to",
-    /// "i have a scan on friday", "got a recital coming up", "my move is next week"). The caller
+    /// "i have a scan on friday", "got a recital coming up", "my move is coming up"). The caller
     /// pairs it with a future time word.
     /// </summary>
     [GeneratedRegex(@"\b(?:i|we)(?:['’]?m|['’]re|['’]?ll|\s+(?:am|are|will(?:\s+be)?))?\s+(?:(?:finally|officially|also|actually|just|gonna|going\s+to)\s+)?(?:start(?:s|ing)?|begin(?:s|ning)?|graduat(?:e|es|ing)|mov(?:e|ing)\s+(?:to|into|in|out|house|back)|fly(?:ing)?\s+(?:to|out|home|back)|head(?:ing)?\s+(?:to|out|off|home|back)|leav(?:e|ing)\s+for|travel(?:l?ing)?\s+to|go(?:ing)?\s+(?:to|on)\s+(?:a|an|my|our)|getting\s+(?:married|engaged|surgery)|hav(?:e|ing)\s+(?:a|an|my|our)\s+(?:\p{L}[\p{L}'’-]*\s+){1,3}?(?:on|this|next|tomorrow|tonight|today|coming\s+up))\b|(?:^\s*|\b(?:i|we)(?:['’]?ve|\s+have)?\s+)got\s+(?:a|an|my|our)\s+(?:\p{L}[\p{L}'’-]*\s+){1,3}?coming\s+up\b|\b(?:my|our)\s+(?:\p{L}[\p{L}'’-]*\s+){1,3}?(?:is|are)\s+coming\s+up\b", RegexOptions.IgnoreCase)]
@@ -60,7 +60,7 @@ public static partial class MemoryEligibilityGate
     /// Chat shorthand about the speaker with the "I" dropped: "new job!", "got engaged", "finally
     /// graduated", "30 today", "two years sober". "got it" and "got to go" are not shorthand.
     /// </summary>
-    [GeneratedRegex(@"^(?:(?:just|finally|officially|recently|also|now)\s+)*(?:got(?!\s+(?:it|that|this|to|ya|you|em|them|him|her|me)\b)|gotten|passed|graduated|graduating|started|starting|finished|moved|moving|adopted|adopting|bought|quit|retired|retiring|turned|turning|hit|reached|celebrated|engaged|married|promoted|hired|signed\s+up|joined|landed|completed|ran|training\s+for|learning|studying|saving\s+(?:up\s+)?for|working\s+(?:at|as|on|towards?)|new\s+(?:job|role|puppy|dog|cat|kitten|pet|car|house|home|apartment|flat|baby|place|bike)|first\s+(?:day|week|job|car|house|home|apartment|marathon|tattoo)|(?:\d{1,3}|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve)\s+(?:years?|months?|weeks?|days?)\s+(?:sober|clean|smoke[- ]free|married|in)|\d{1,3}\s+(?:today|tomorrow|(?:this|next)\s+\p{L}+))\b", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"^(?:(?:just|finally|officially|recently|also|now)\s+)*(?:got(?!\s+(?:it|that|this|to|ya|you|em|them|him|her|me)\b)|gotten|passed|graduated|graduating|started|starting|finished|moved|moving|adopted|adopting|bought|quit|retired|retiring|turned|turning|reached|celebrated|engaged|married|promoted|hired|signed\s+up|landed|completed|training\s+for|saving\s+(?:up\s+)?for|working\s+(?:at|as|on|towards?)|new\s+(?:job|role|puppy|dog|cat|kitten|pet|car|house|home|apartment|flat|baby|place|bike)|first\s+(?:day|week|job|car|house|home|apartment|marathon|tattoo)|(?:\d{1,3}|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve)\s+(?:years?|months?|weeks?|days?)\s+(?:sober|clean|smoke[- ]free|married|in)|\d{1,3}\s+(?:today|tomorrow|(?:this|next)\s+\p{L}+))\b", RegexOptions.IgnoreCase)]
     private static partial Regex PersonalShorthandRegex();
 
     // Play inside the current run, round or stream: "this run i'm going mage", "i'm on wave 12".
@@ -123,7 +123,7 @@ public static partial class MemoryEligibilityGate
     private static partial Regex UnauthoredViewerClauseRegex();
 
     // Where the viewer lives or is from: "i live in Leeds", "we moved to Ohio", "i'm based in".
-    [GeneratedRegex(@"\b(?:i|we)(?:\s+(?:now|still|currently|just|recently|finally|also))?\s+(?:live|lived|moved|relocated|settled|reside)\s+(?:back\s+|out\s+|down\s+|up\s+|over\s+)?(?:in|to|into|near|outside|by|on)\s+\p{L}|\b(?:i['’]?m|im|i\s+am|we['’]re|we\s+are)\s+(?:now\s+|still\s+|currently\s+|originally\s+)?(?:living|based|located|settled|from|(?:in|at)\s+\p{L}[\p{L}'’-]*\s+now)\b|\b(?:i|we)['’]?ve\s+(?:just\s+|recently\s+)?(?:moved|relocated)\s+(?:to|back|into)\b|^(?:(?:now|still|currently)\s+)?(?:live|living|based|moved|relocated)\s+(?:back\s+)?(?:in|to|near|out\s+of)\s+\p{L}", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"\b(?:i|we)(?:\s+(?:now|still|currently|just|recently|finally|also))?\s+(?:live|lived|moved|relocated|settled|reside)\s+(?:back\s+|out\s+|down\s+|up\s+|over\s+)?(?:in|to|into|near|outside|by|on)\s+\p{L}|\b(?:i['’]?m|im|i\s+am|we['’]re|we\s+are)\s+(?:now\s+|still\s+|currently\s+|originally\s+)?(?:living|based|located|settled|from)\b|\b(?:i|we)['’]?ve\s+(?:just\s+|recently\s+)?(?:moved|relocated)\s+(?:to|back|into)\b|^(?:(?:now|still|currently)\s+)?(?:live|living|based|moved|relocated)\s+(?:back\s+)?(?:in|to|near|out\s+of)\s+\p{L}", RegexOptions.IgnoreCase)]
     private static partial Regex ViewerLocationStateRegex();
 
     // The viewer has or owns something: "i have a boat", "we've got two cats". "i have to" is not.
@@ -142,7 +142,7 @@ public static partial class MemoryEligibilityGate
     private static partial Regex RelationshipIdentityRegex();
 
     // A standing attribute of the viewer's own things or body: "my hair is blue", "my knee hurts".
-    [GeneratedRegex(@"\b(?:my|our)\s+(?:\p{L}[\p{L}'’-]*\s+)?(?:hair|eyes|eye\s+colou?r|skin|height|blood\s+type|shoe\s+size|voice|accent|handwriting|nickname|middle\s+name|last\s+name|surname|tattoos?|piercings?|glasses|braces|car|truck|van|bike|house|home|apartment|flat|room|bedroom|garden|yard|phone|setup|commute|schedule|shifts?|hours|office|uniform)\s+(?:is|are|has|have|was)\s+(?:(?:always|still|naturally|now|really|very|super|pretty|kinda|so)\s+)*\p{L}|\b(?:my|our)\s+(?:bad\s+|left\s+|right\s+|lower\s+)?(?:knees?|back|neck|shoulders?|hips?|wrists?|ankles?|stomach|gut|joints|ears|feet|hands?)\s+(?:always\s+|still\s+|really\s+)?(?:" + HealthConsequenceVerbFragment + @")\b", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"\b(?:my|our)\s+(?:\p{L}[\p{L}'’-]*\s+)?(?:hair|eyes|eye\s+colou?r|skin|height|blood\s+type|shoe\s+size|voice|accent|handwriting|nickname|middle\s+name|last\s+name|surname|tattoos?|piercings?|glasses|braces|car|truck|van|bike|house|home|apartment|flat|room|bedroom|garden|yard|commute|shifts?|hours|office|uniform)\s+(?:is|are|has|have|was)\s+(?:(?:always|still|naturally|now|really|very|super|pretty|kinda|so)\s+)*\p{L}|\b(?:my|our)\s+(?:bad\s+|left\s+|right\s+|lower\s+)?(?:knees?|back|neck|shoulders?|hips?|wrists?|ankles?|stomach|gut|joints|ears|feet|hands?)\s+(?:always\s+|still\s+|really\s+)?(?:" + HealthConsequenceVerbFragment + @")\b", RegexOptions.IgnoreCase)]
     private static partial Regex PossessiveAttributeStateRegex();
 
     // Substance an established timing can attach to: work, school, family, care, therapy, a team.
@@ -151,8 +151,8 @@ public static partial class MemoryEligibilityGate
 
     /// <summary>
     /// A daily self-care routine with nothing to ask about: "i brush my teeth every morning", "i
-    /// shower before bed", "every night i go to bed at 11".
+    /// shower before bed", "every night i go to bed at 11"; not one tied to work, school or practice.
     /// </summary>
-    [GeneratedRegex(@"\b(?:brush(?:es|ing)?\s+(?:my|our)\s+(?:teeth|hair)|floss(?:es|ing)?|shower(?:s|ing)?|bath(?:e|es|ing)|(?:take|takes|taking|have|having)\s+(?:a\s+)?(?:shower|bath|nap)|nap(?:s|ping)?|wash(?:es|ing)?\s+(?:my|our)\s+(?:face|hair|hands)|(?:go|goes|going|get|gets|getting)\s+to\s+(?:bed|sleep)|(?:wake|wakes|waking|get|gets|getting)\s+up|(?:eat|eats|eating|have|has|having)\s+(?:my\s+)?(?:breakfast|lunch|dinner)|drink(?:s|ing)?\s+(?:some\s+)?water|make\s+(?:my|the)\s+bed|get(?:s|ting)?\s+dressed|shav(?:e|es|ing)|moisturi[sz](?:e|es|ing)|do(?:es|ing)?\s+my\s+(?:skincare|hair|makeup))\b[^.!?;]{0,40}?\b(?:every|each|daily|nightly|twice\s+a\s+day|once\s+a\s+day|in\s+the\s+morning|at\s+night|before\s+bed)\b|\b(?:always|usually|daily|every\s+(?:morning|night|day|evening))\b[^.!?;]{0,25}?\b(?:brush|floss|shower|bathe|nap|shave|wake\s+up|get\s+up|go\s+to\s+bed|make\s+my\s+bed)\b", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"^(?!.*\b(?:work(?:s|ing)?|shifts?|jobs?|school|class(?:es)?|practice|training)\b).*?(?:\b(?:brush(?:es|ing)?\s+(?:my|our)\s+(?:teeth|hair)|floss(?:es|ing)?|shower(?:s|ing)?|bath(?:e|es|ing)|(?:take|takes|taking|have|having)\s+(?:a\s+)?(?:shower|bath|nap)|nap(?:s|ping)?|wash(?:es|ing)?\s+(?:my|our)\s+(?:face|hair|hands)|(?:go|goes|going|get|gets|getting)\s+to\s+(?:bed|sleep)|(?:wake|wakes|waking|get|gets|getting)\s+up|(?:eat|eats|eating|have|has|having)\s+(?:my\s+)?(?:breakfast|lunch|dinner)|drink(?:s|ing)?\s+(?:some\s+)?water|make\s+(?:my|the)\s+bed|get(?:s|ting)?\s+dressed|shav(?:e|es|ing)|moisturi[sz](?:e|es|ing)|do(?:es|ing)?\s+my\s+(?:skincare|hair|makeup))\b[^.!?;]{0,40}?\b(?:every|each|daily|nightly|twice\s+a\s+day|once\s+a\s+day|in\s+the\s+morning|at\s+night|before\s+bed)\b|\b(?:always|usually|daily|every\s+(?:morning|night|day|evening))\b[^.!?;]{0,25}?\b(?:brush|floss|shower|bathe|nap|shave|wake\s+up|get\s+up|go\s+to\s+bed|make\s+my\s+bed)\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline)]
     private static partial Regex TrivialSelfMaintenanceRoutineRegex();
 }

@@ -179,9 +179,12 @@ public static partial class MemoryStateTransition
         // never changed silently, so its change is always proposed for review.
         var withdrawnOnly = kind == MemoryTransitionKind.Retraction || denial;
         var lead = RepairInitiatorRegex().Replace(clause.Trim(), string.Empty).Trim(' ', ',', ':', '!', '-');
+        // A pronoun lead is reworded to name the target ("she hates baths" -> "my dog hates baths"); a contracted
+        // "it's"/"he's" cannot be ("my dog s Rex"), so it keeps its own words.
         var wordingFromTarget = detail
             || CessationSlot(clause) is not null
-            || kind != MemoryTransitionKind.Retraction && DetailHostCategories.Contains(target.Category) && AnaphoricLeadRegex().IsMatch(lead);
+            || kind != MemoryTransitionKind.Retraction && DetailHostCategories.Contains(target.Category) && AnaphoricLeadRegex().IsMatch(lead)
+                && !Regex.IsMatch(lead, @"^(?:he|she|it)['’]?s\b", RegexOptions.IgnoreCase);
         return new MemoryStateTransitionPlan(
             kind,
             UpdateKindOf(kind),
