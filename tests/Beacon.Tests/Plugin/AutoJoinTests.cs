@@ -1,9 +1,9 @@
-using System.Text.Json;
 using BeaconHost;
 using ZalraRia.Beacon.Joining;
 using ZalraRia.Beacon.Runtime;
 using ZalraRia.Beacon.Servers;
 using Xunit;
+using static Beacon.Tests.PluginCollection;
 
 namespace Beacon.Tests;
 
@@ -14,9 +14,6 @@ public sealed class AutoJoinTests : IDisposable
     private const string Home = "127.0.0.1:2456";
     private const string InWorld = "In the world (Game: " + Home + ")";
     private readonly string folder = Session.NewFolder();
-
-    private static readonly Dictionary<string, string> En = JsonSerializer.Deserialize<Dictionary<string, string>>(
-        typeof(BeaconCommand).Assembly.GetManifestResourceStream("Beacon.localization.en.json")!)!;
 
     private static string Text(string key, params object[] args) => string.Format(En[key], args);
 

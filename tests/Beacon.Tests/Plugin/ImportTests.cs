@@ -1,4 +1,3 @@
-using System.Text.Json;
 using BeaconHost;
 using ZalraRia.Beacon.Conversion;
 using ZalraRia.Beacon.Runtime;
@@ -6,6 +5,7 @@ using ZalraRia.Beacon.Secrets;
 using ZalraRia.Beacon.Servers;
 using ZalraRia.Cyribex.Crucible;
 using Xunit;
+using static Beacon.Tests.PluginCollection;
 
 namespace Beacon.Tests;
 
@@ -28,9 +28,6 @@ public sealed class ImportTests : IDisposable
 
         """;
     private const string Saved = """{"servers":[{"name":"Home","address":"127.0.0.1:2456","secretRef":"0123456789abcdef0123456789abcdef"}]}""";
-
-    private static readonly Dictionary<string, string> En = JsonSerializer.Deserialize<Dictionary<string, string>>(
-        typeof(BeaconCommand).Assembly.GetManifestResourceStream("Beacon.localization.en.json")!)!;
 
     private readonly string folder = Session.NewFolder();
     private string YamlPath => Path.Combine(folder, "config", "AutoConnector", "servers.yaml");

@@ -1,9 +1,9 @@
-using System.Text.Json;
 using BeaconHost;
 using ZalraRia.Beacon.Runtime;
 using ZalraRia.Beacon.Secrets;
 using ZalraRia.Beacon.Servers;
 using Xunit;
+using static Beacon.Tests.PluginCollection;
 
 namespace Beacon.Tests;
 
@@ -11,9 +11,6 @@ namespace Beacon.Tests;
 [Collection("Plugin")]
 public sealed class MenuTests : IDisposable
 {
-    private static readonly Dictionary<string, string> En = JsonSerializer.Deserialize<Dictionary<string, string>>(
-        typeof(BeaconCommand).Assembly.GetManifestResourceStream("Beacon.localization.en.json")!)!;
-
     private readonly string folder = Session.NewFolder();
     private string JsonPath => Path.Combine(folder, "config", "Cyribex", "beacon", "servers.json");
     private string FavoritesPath => Path.Combine(folder, "game", "favorites.txt");

@@ -1,9 +1,9 @@
 using System.Diagnostics;
-using System.Text.Json;
 using BeaconHost;
 using ZalraRia.Beacon.Runtime;
 using ZalraRia.Beacon.Secrets;
 using Xunit;
+using static Beacon.Tests.PluginCollection;
 
 namespace Beacon.Tests;
 
@@ -12,9 +12,6 @@ namespace Beacon.Tests;
 [Collection("Plugin")]
 public sealed class PasswordTests : IDisposable
 {
-    private static readonly Dictionary<string, string> En = JsonSerializer.Deserialize<Dictionary<string, string>>(
-        typeof(BeaconCommand).Assembly.GetManifestResourceStream("Beacon.localization.en.json")!)!;
-
     private readonly string folder = Session.NewFolder();
     private readonly string reference = Guid.NewGuid().ToString("N");
 
@@ -118,6 +115,12 @@ public sealed class PasswordTests : IDisposable
         session.Run("click AddServer");
         session.Run("type AddServerDialogInput 127.0.0.9:2456");
         session.Run("click AddServerDialogOk");
+        JoinListedAndLeave(session);
+    }
+
+    // Joins the game list's second row, types its password, gets in and leaves.
+    private static void JoinListedAndLeave(Session session)
+    {
         session.Run("select 1");
         Join(session, "click JoinGame");
         session.Run("password other");
@@ -152,12 +155,7 @@ public sealed class PasswordTests : IDisposable
         Assert.Contains(Status(1, 0), session.Run("beacon status"));
 
         session.Run("click Start");
-        session.Run("select 1");
-        Join(session, "click JoinGame");
-        session.Run("password other");
-        Until(session, () => InWorld);
-        session.Run("leave");
-        session.Frames(2);
+        JoinListedAndLeave(session);
         Assert.False(Offered);
     }
 

@@ -3,20 +3,23 @@ using BeaconHost;
 using ZalraRia.Beacon.Runtime;
 using ZalraRia.Beacon.Secrets;
 using Xunit;
+using static Beacon.Tests.PluginCollection;
 
 namespace Beacon.Tests;
 
 // The plug-in keeps statics and the stand-ins are one game process: plug-in tests run one at a time.
 [CollectionDefinition("Plugin", DisableParallelization = true)]
-public sealed class PluginCollection { }
+public sealed class PluginCollection
+{
+    // The player-facing texts the plug-in embeds: expected output is read from them.
+    public static readonly Dictionary<string, string> En = JsonSerializer.Deserialize<Dictionary<string, string>>(
+        typeof(BeaconCommand).Assembly.GetManifestResourceStream("Beacon.localization.en.json")!)!;
+}
 
 [Collection("Plugin")]
 public sealed class StartTests : IDisposable
 {
     private readonly string folder = Session.NewFolder();
-
-    private static readonly Dictionary<string, string> En = JsonSerializer.Deserialize<Dictionary<string, string>>(
-        typeof(BeaconCommand).Assembly.GetManifestResourceStream("Beacon.localization.en.json")!)!;
 
     // Read while a session runs: the storage line names the store it chose.
     private static string Status(int servers) =>
