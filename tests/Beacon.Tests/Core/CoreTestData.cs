@@ -24,8 +24,8 @@ internal static class CoreTestData
 }
 
 /// <summary>
-/// The repository a caller hands to MemoryWorkflowService, kept in memory: suggestions live on their viewer and
-/// accepting one copies it into a memory. Calls the workflow never makes are not supported.
+/// The repository a caller hands to MemoryWorkflowService, ChatEventProcessor and ViewerCardPolicy, kept in memory:
+/// suggestions and activities live on their viewer, accepting a suggestion copies it into a memory.
 /// </summary>
 internal sealed class InMemoryBeaconRepository : IBeaconRepository
 {
@@ -72,13 +72,65 @@ internal sealed class InMemoryBeaconRepository : IBeaconRepository
         return Task.CompletedTask;
     }
 
-    public Task<ViewerIdentityMatch?> FindIdentityAsync(Guid creatorId, Platform platform, string stableViewerId, string username, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    public Task<ViewerProfile> CreateViewerAsync(ViewerProfile viewer, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    public Task UpdateViewerIdentityAsync(ViewerProfile viewer, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    public Task TouchIdentityAsync(Guid creatorId, Guid identityId, string stableViewerId, string username, string displayName, string? avatarUrl, DateTimeOffset seenAt, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    public Task<bool> WasViewerActiveAsync(Guid creatorId, Guid sessionId, Guid viewerId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    public Task<bool> WasViewerEventObservedAsync(Guid creatorId, Guid sessionId, Guid viewerId, ChatEventType eventType, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    public Task SaveActivityAsync(ViewerSessionActivity activity, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    public Task<DateTimeOffset?> GetLastCardDisplayedAtAsync(Guid creatorId, Guid viewerId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    public Task<bool> WasCardDisplayedAsync(Guid creatorId, Guid sessionId, Guid viewerId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    private IEnumerable<ViewerSessionActivity> Activities(Guid creatorId, Guid viewerId) =>
+        Viewers.Where(v => v.CreatorAccountId == creatorId && v.Id == viewerId).SelectMany(v => v.Activities);
+
+    public Task<ViewerIdentityMatch?> FindIdentityAsync(Guid creatorId, Platform platform, string stableViewerId, string username, CancellationToken cancellationToken = default)
+    {
+        bool Same(Platform p, string id, string name) => p == platform && (string.IsNullOrWhiteSpace(stableViewerId)
+            ? string.Equals(name, username?.Trim(), StringComparison.OrdinalIgnoreCase) : id == stableViewerId.Trim());
+        foreach (var viewer in Viewers.Where(v => v.CreatorAccountId == creatorId))
+        {
+            if (viewer.Identities.FirstOrDefault(i => Same(i.Platform, i.StablePlatformViewerId, i.Username)) is { } identity)
+                return Task.FromResult<ViewerIdentityMatch?>(new(identity.Id, viewer.Id, identity.Platform, identity.StablePlatformViewerId));
+            if (Same(viewer.Platform, viewer.StablePlatformViewerId, viewer.Username))
+                return Task.FromResult<ViewerIdentityMatch?>(new(viewer.Id, viewer.Id, viewer.Platform, viewer.StablePlatformViewerId));
+        }
+        return Task.FromResult<ViewerIdentityMatch?>(null);
+    }
+
+    public Task<ViewerProfile> CreateViewerAsync(ViewerProfile viewer, CancellationToken cancellationToken = default)
+    {
+        if (viewer.Identities.Count == 0)
+            viewer.Identities.Add(new ViewerPlatformIdentity
+            {
+                CreatorAccountId = viewer.CreatorAccountId, ViewerProfileId = viewer.Id, Platform = viewer.Platform, StablePlatformViewerId = viewer.StablePlatformViewerId,
+                Username = viewer.Username, DisplayName = viewer.DisplayName, AvatarUrl = viewer.AvatarUrl, FirstSeenAt = viewer.FirstSeenAt, LastSeenAt = viewer.LastSeenAt
+            });
+        Viewers.Add(viewer);
+        return Task.FromResult(viewer);
+    }
+
+    public Task UpdateViewerIdentityAsync(ViewerProfile viewer, CancellationToken cancellationToken = default) => Task.CompletedTask;
+
+    public Task TouchIdentityAsync(Guid creatorId, Guid identityId, string stableViewerId, string username, string displayName, string? avatarUrl, DateTimeOffset seenAt, CancellationToken cancellationToken = default)
+    {
+        if (Viewers.Where(v => v.CreatorAccountId == creatorId).SelectMany(v => v.Identities).FirstOrDefault(i => i.Id == identityId) is { } identity)
+        {
+            if (!string.IsNullOrWhiteSpace(username)) identity.Username = username.Trim();
+            if (!string.IsNullOrWhiteSpace(displayName)) identity.DisplayName = displayName.Trim();
+            if (!string.IsNullOrWhiteSpace(avatarUrl)) identity.AvatarUrl = avatarUrl.Trim();
+            identity.LastSeenAt = seenAt;
+        }
+        return Task.CompletedTask;
+    }
+
+    public Task<bool> WasViewerActiveAsync(Guid creatorId, Guid sessionId, Guid viewerId, CancellationToken cancellationToken = default) =>
+        Task.FromResult(Activities(creatorId, viewerId).Any(a => a.StreamSessionId == sessionId));
+
+    public Task<bool> WasViewerEventObservedAsync(Guid creatorId, Guid sessionId, Guid viewerId, ChatEventType eventType, CancellationToken cancellationToken = default) =>
+        Task.FromResult(Activities(creatorId, viewerId).Any(a => a.StreamSessionId == sessionId && a.EventType == eventType));
+
+    public Task SaveActivityAsync(ViewerSessionActivity activity, CancellationToken cancellationToken = default)
+    {
+        var viewer = Viewers.First(v => v.CreatorAccountId == activity.CreatorAccountId && v.Id == activity.ViewerProfileId);
+        if (!viewer.Activities.Any(a => a.Id == activity.Id)) viewer.Activities.Add(activity);
+        return Task.CompletedTask;
+    }
+
+    public Task<DateTimeOffset?> GetLastCardDisplayedAtAsync(Guid creatorId, Guid viewerId, CancellationToken cancellationToken = default) =>
+        Task.FromResult(Activities(creatorId, viewerId).Where(a => a.CardDisplayed).Max(a => (DateTimeOffset?)a.OccurredAt));
+
+    public Task<bool> WasCardDisplayedAsync(Guid creatorId, Guid sessionId, Guid viewerId, CancellationToken cancellationToken = default) =>
+        Task.FromResult(Activities(creatorId, viewerId).Any(a => a.StreamSessionId == sessionId && a.CardDisplayed));
 }

@@ -30,7 +30,7 @@ public sealed record LiveInsightType(
     IReadOnlyList<LiveInsightSession> Sessions)
 {
     public int EligibleLives => Sessions.Count(x => !x.Excluded);
-    public int NewPeople => Sessions.Where(x => !x.Excluded).Sum(x => x.NewPeople);
+    public int NewPeople => Sessions.Where(x => x.Returned is not null).Sum(x => x.NewPeople);
     public int Returned => Sessions.Where(x => !x.Excluded).Sum(x => x.Returned ?? 0);
     public int? Rate => NewPeople == 0 ? null : (int)Math.Round(100.0 * Returned / NewPeople);
     public string Summary => $"{EligibleLives} eligible LIVEs · {NewPeople} new people · {Returned} came back";

@@ -247,7 +247,7 @@ public static class AskCommunity
         if (Regex.IsMatch(q, @"\b(watch(?:ed)?(?: me)? (?:the )?(?:most|longest)|watch time|hours watched|minutes watched)\b")) return CommunityQueryMetric.WatchTime;
         if (Regex.IsMatch(q, @"\b(comment(?:ed|s|ing|ers?)?|chat(?:ted|s|ting)?|messages?|talk(?:ed|s|ing)?|chatter)\b")) return CommunityQueryMetric.Comments;
         if (Regex.IsMatch(q, @"\b(?:shares?|shared)\b")) return CommunityQueryMetric.Shares;
-        if (Regex.IsMatch(q, @"\b(?:gifts?|gifted)\b")) return CommunityQueryMetric.Gifts;
+        if (Regex.IsMatch(q, @"\b(?:gifts?|gifted|gifters?)\b")) return CommunityQueryMetric.Gifts;
         if (Regex.IsMatch(q, @"\b(?:follows?|followed)\b")) return CommunityQueryMetric.Follows;
         if (Regex.IsMatch(q, @"\b(?:subs?|subscriptions?|subscribed)\b")) return CommunityQueryMetric.Subscriptions;
         if (Regex.IsMatch(q, @"\b(?:treasure chests?|chests?)\b")) return CommunityQueryMetric.TreasureChests;

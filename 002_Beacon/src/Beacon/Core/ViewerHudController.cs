@@ -116,7 +116,7 @@ public sealed class ViewerHudController:IViewerHudController
   string initials=string.Concat((ranked.DisplayName.Length==0?viewer.Username:ranked.DisplayName).Split(' ',StringSplitOptions.RemoveEmptyEntries).Take(2).Select(x=>char.ToUpperInvariant(x[0])));
   var blocks=SelectBlocks(viewer,ranked,state,preset,settings.LiveInformation,out int memoriesNotShown);
   // The suggested response is returned on its own, not as a fact.
-  var facts=blocks.Where(x=>x.Block!=ViewerHudBlock.SuggestedResponse).Select(x=>new ViewerHudFact(ToFactCategory(x.Block)!.Value,x.Eyebrow,x.Value,x.Order)).ToArray();
+  var facts=blocks.Where(x=>x.Block!=ViewerHudBlock.SuggestedResponse&&ToFactCategory(x.Block)!=null).Select(x=>new ViewerHudFact(ToFactCategory(x.Block)!.Value,x.Eyebrow,x.Value,x.Order)).ToArray();
   string? suggestedResponse=blocks.FirstOrDefault(x=>x.Block==ViewerHudBlock.SuggestedResponse)?.Value;
   // The answer matches this viewer exactly or is withheld.
   var matchingRecall=recall!=null&&recall.ViewerProfileId==viewer.Id?recall:null;
