@@ -160,7 +160,7 @@ public sealed class ViewerCardTests
     [Fact]
     public void Ranker_leads_with_the_due_reminder_then_the_most_relevant_memories()
     {
-        var viewer = new ViewerProfile { Username = "@sam", DisplayName = "Sam", Nickname = " Sammy ", FirstSeenAt = new(2026, 6, 1, 12, 0, 0, TimeSpan.Zero), TotalCommentsObserved = 12, TotalSessionsSeen = 1, ManualNotes = " Plays bass " };
+        var viewer = new ViewerProfile { Username = "@sam", DisplayName = "Sam", Nickname = " Sammy ", FirstSeenAt = new DateTime(2026, 6, 1, 12, 0, 0, DateTimeKind.Local), TotalCommentsObserved = 12, TotalSessionsSeen = 1, ManualNotes = " Plays bass " };
         ViewerMemory Add(MemoryCategory category, string summary, int ageDays, DateTimeOffset? followUp = null, bool archived = false)
         {
             var memory = new ViewerMemory { Category = category, Summary = summary, LastUpdatedAt = T0.AddDays(-ageDays), ApprovedAt = T0.AddDays(-ageDays), FollowUpAt = followUp, IsArchived = archived };
