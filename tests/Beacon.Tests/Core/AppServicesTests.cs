@@ -6,7 +6,7 @@ namespace Beacon.Tests.Core;
 
 public sealed class AppServicesTests
 {
-    private readonly Clock clock = new(Now);
+    private readonly TestClock clock = new(Now);
     private static readonly DateOnly Today = DateOnly.FromDateTime(Now.UtcDateTime);
 
     [Fact]
@@ -128,11 +128,5 @@ public sealed class AppServicesTests
         Assert.Equal(["WelriTia: 1.4.2", "Live source: tikfinity", "Connection: Connected", "Events received: yes", "Windows: Windows 11", "Architecture: x64"],
             text.Split(Environment.NewLine));
         Assert.Contains("Events received: no", SupportDiagnostics.Compose(new SupportDiagnosticsFacts("1.4.2", "twitch", "Offline", false, "Windows 10", "arm64")));
-    }
-
-    private sealed class Clock(DateTimeOffset now) : TimeProvider
-    {
-        public DateTimeOffset Now { get; set; } = now;
-        public override DateTimeOffset GetUtcNow() => Now;
     }
 }

@@ -6,19 +6,6 @@ namespace Beacon.Tests.Core;
 
 public sealed class ChatEventTests
 {
-    private sealed class SettingsStore : IMemoryIntelligenceSettingsStore
-    {
-        private MemoryIntelligenceSettings settings = new();
-        public Task<MemoryIntelligenceSettings> LoadAsync(CancellationToken cancellationToken = default) => Task.FromResult(settings);
-        public Task SaveAsync(MemoryIntelligenceSettings value, CancellationToken cancellationToken = default) { settings = value; return Task.CompletedTask; }
-    }
-
-    private sealed class CreatorStore : ICreatorIdentityStore
-    {
-        public CreatorIdentity Identity { get; } = new();
-        public Task<CreatorIdentity> LoadAsync(CancellationToken cancellationToken = default) => Task.FromResult(Identity);
-    }
-
     private readonly Guid creator = Guid.NewGuid(), live = Guid.NewGuid();
     private readonly InMemoryBeaconRepository repository = new();
     private readonly TikFinitySettings settings = new();

@@ -6,7 +6,7 @@ namespace Beacon.Tests.Core;
 
 public sealed class CoachTests
 {
-    private readonly Clock clock = new(Now);
+    private readonly TestClock clock = new(Now);
     private static readonly TimeSpan Cooldown = TimeSpan.FromMinutes(5);
 
     private CreatorCue Cue(string key, CreatorCuePriority priority = CreatorCuePriority.Normal, bool suppress = true) =>
@@ -138,11 +138,5 @@ public sealed class CoachTests
     {
         var topics = LocalTopicExtractor.Extract("alpha alpha bravo bravo charlie charlie delta delta about about gym gym gym tiktok twitch music");
         Assert.Equal(["Fitness", "Alpha", "Bravo", "Charlie", "Music", "TikTok"], topics.Select(x => x.Label));
-    }
-
-    private sealed class Clock(DateTimeOffset now) : TimeProvider
-    {
-        public DateTimeOffset Now { get; set; } = now;
-        public override DateTimeOffset GetUtcNow() => Now;
     }
 }

@@ -134,3 +134,39 @@ internal sealed class InMemoryBeaconRepository : IBeaconRepository
     public Task<bool> WasCardDisplayedAsync(Guid creatorId, Guid sessionId, Guid viewerId, CancellationToken cancellationToken = default) =>
         Task.FromResult(Activities(creatorId, viewerId).Any(a => a.StreamSessionId == sessionId && a.CardDisplayed));
 }
+
+/// <summary>The memory-intelligence settings a caller keeps: what was saved is loaded.</summary>
+internal sealed class SettingsStore : IMemoryIntelligenceSettingsStore
+{
+    private MemoryIntelligenceSettings settings = new();
+    public Task<MemoryIntelligenceSettings> LoadAsync(CancellationToken cancellationToken = default) => Task.FromResult(settings);
+    public Task SaveAsync(MemoryIntelligenceSettings value, CancellationToken cancellationToken = default) { settings = value; return Task.CompletedTask; }
+}
+
+/// <summary>The creator's own accounts, as the caller hands them in.</summary>
+internal sealed class CreatorStore(CreatorIdentity? identity = null) : ICreatorIdentityStore
+{
+    public CreatorIdentity Identity { get; } = identity ?? new();
+    public Task<CreatorIdentity> LoadAsync(CancellationToken cancellationToken = default) => Task.FromResult(Identity);
+}
+
+/// <summary>The clock a test sets; a timer moves it on by its delay and fires at once.</summary>
+internal sealed class TestClock(DateTimeOffset now) : TimeProvider
+{
+    public DateTimeOffset Now { get; set; } = now;
+    public override DateTimeOffset GetUtcNow() => Now;
+
+    public override ITimer CreateTimer(TimerCallback callback, object? state, TimeSpan dueTime, TimeSpan period)
+    {
+        Now += dueTime;
+        ThreadPool.QueueUserWorkItem(_ => callback(state));
+        return new Fired();
+    }
+
+    private sealed class Fired : ITimer
+    {
+        public bool Change(TimeSpan dueTime, TimeSpan period) => false;
+        public void Dispose() { }
+        public ValueTask DisposeAsync() => default;
+    }
+}

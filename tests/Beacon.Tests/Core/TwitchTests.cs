@@ -34,7 +34,7 @@ public sealed class TwitchTests
     {
         var frame = Frame("dup-7", "notification", "channel.chat.message", ChatPayload);
         var repository = new InMemoryBeaconRepository();
-        var processor = new ChatEventProcessor(repository, new MemoryWorkflowService(repository), Extractor(), new MemorySettings(), new ViewerCardPolicy(repository));
+        var processor = new ChatEventProcessor(repository, new MemoryWorkflowService(repository), Extractor(), new SettingsStore(), new ViewerCardPolicy(repository));
         var (creator, live) = (Guid.NewGuid(), Guid.NewGuid());
         var results = new List<ChatProcessingResult>();
         foreach (var _ in "12")
@@ -160,33 +160,6 @@ public sealed class TwitchTests
         Assert.Equal(kept ? "42" : null, rig.Service.BroadcasterUserId);
     }
 
-    private sealed class MemorySettings : IMemoryIntelligenceSettingsStore
-    {
-        private MemoryIntelligenceSettings saved = new();
-        public Task<MemoryIntelligenceSettings> LoadAsync(CancellationToken ct) => Task.FromResult(saved);
-        public Task SaveAsync(MemoryIntelligenceSettings settings, CancellationToken ct) { saved = settings; return Task.CompletedTask; }
-    }
-
-    private sealed class TestClock : TimeProvider
-    {
-        public DateTimeOffset Now { get; set; } = CoreTestData.Now;
-        public override DateTimeOffset GetUtcNow() => Now;
-
-        public override ITimer CreateTimer(TimerCallback callback, object? state, TimeSpan dueTime, TimeSpan period)
-        {
-            Now += dueTime;
-            ThreadPool.QueueUserWorkItem(_ => callback(state));
-            return new Fired();
-        }
-
-        private sealed class Fired : ITimer
-        {
-            public bool Change(TimeSpan dueTime, TimeSpan period) => false;
-            public void Dispose() { }
-            public ValueTask DisposeAsync() => default;
-        }
-    }
-
     private sealed class AuthRig : ITwitchAuthClient, ITwitchTokenStore
     {
         private readonly TwitchTokenResult[] polls;
@@ -197,7 +170,7 @@ public sealed class TwitchTests
             Service = new TwitchAuthenticationService(this, this, Clock);
         }
 
-        public TestClock Clock { get; } = new();
+        public TestClock Clock { get; } = new(Now);
         public TwitchAuthenticationService Service { get; }
         public TwitchTokens? Saved { get; set; }
         public int Polls { get; private set; }

@@ -5,9 +5,6 @@ namespace Beacon.Tests.Core;
 
 public sealed class ViewerCardTests
 {
-    private sealed class CreatorStore(CreatorIdentity identity) : ICreatorIdentityStore
-    { public Task<CreatorIdentity> LoadAsync(CancellationToken cancellationToken = default) => Task.FromResult(identity); }
-
     private static readonly DateTimeOffset T0 = new(2026, 12, 14, 20, 0, 0, TimeSpan.Zero);
     private static readonly TimeSpan Cooldown = TimeSpan.FromSeconds(30);
     private readonly Guid creator = Guid.NewGuid(), live = Guid.NewGuid();
