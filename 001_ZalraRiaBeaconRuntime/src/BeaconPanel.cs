@@ -243,7 +243,7 @@ internal static partial class BeaconPanel
         // unchanged.
         list.SetRows(rows, ++revision);
         RefreshControls();
-        if (BeaconServers.List.Count == 0) Message(Ui("empty")); else if (!BeaconServers.Writable) Message(Ui("read_only"));
+        if (!BeaconServers.Writable) Message(Ui("read_only")); else if (BeaconServers.List.Count == 0) Message(Ui("empty"));
         else if (!BeaconJoin.Active) Message(Ui("step_aside"));
         else if (status?.text == Ui("empty")) Message("");
     }

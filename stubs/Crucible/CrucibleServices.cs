@@ -145,6 +145,9 @@ namespace ZalraRia.Cyribex.Crucible
         }
 
 
+        // Host side: whether a conversion of that id is registered.
+        public static bool Registered(string id) => registered.ContainsKey(id);
+
         // Host/test side: the preview document, or null when there is nothing of the other mod's to convert.
         public static object? Preview(string id)
         {

@@ -26,6 +26,7 @@ public sealed class Session : IDisposable
           drop                           drop the current connection
           leave                          log out of the world, back to the start menu
           select <index>                 select a row of the game's server list
+          convert <id> [apply]           Crucible's conversion screen: show the preview; apply: accept the preview last shown
           frames <N>                     let N frames pass (1/60 s each)
           screen                         print what is on screen
           help, quit
@@ -34,6 +35,8 @@ public sealed class Session : IDisposable
     private readonly Transcript transcript;
     private readonly TextWriter stdout = System.Console.Out, stderr = System.Console.Error;
     private bool disposed;
+    // The preview Crucible's conversion screen last showed, and for which conversion.
+    private (string Id, object Preview)? shown;
 
     private Session(string folder, TextWriter? echo)
     {
@@ -140,6 +143,7 @@ public sealed class Session : IDisposable
                 if (ServerListGui.s_instance == null || !int.TryParse(name, out int row)) Say("No server list to select in.");
                 else ServerListGui.s_instance.SetSelectedServer(row);
                 break;
+            case "convert": Conversion(name, text); break;
             default:
                 if (global::Console.instance == null) Say("The game's console is gone.");
                 else global::Console.instance.TryRunCommand(line);
@@ -218,8 +222,24 @@ public sealed class Session : IDisposable
         catch (FormatException e) { Say(e.Message); }
     }
 
+    // Crucible's conversion screen: opening a conversion shows its preview; accepting applies the preview last shown, with the backup.
+    private void Conversion(string id, string choice)
+    {
+        if (id.Length == 0) Say("convert <id> [apply]");
+        else if (!CyribexConversion.Registered(id)) Say("No conversion " + id + " is registered.");
+        else if (choice.Equals("apply", StringComparison.OrdinalIgnoreCase))
+            Say(shown?.Id == id ? CyribexConversion.Apply(id, shown.Value.Preview, backup: true).ToString() ?? ""
+                : "No preview of " + id + " is shown: convert " + id + " first.");
+        else
+        {
+            object? preview = CyribexConversion.Preview(id);
+            shown = preview == null ? null : (id, preview);
+            Say(preview?.ToString() ?? "Nothing to convert for " + id + ".");
+        }
+    }
+
     private static bool IsAction(string verb) =>
-        new[] { "help", "screen", "frames", "key", "pad", "click", "type", "enter", "password", "server", "drop", "leave", "select" }.Contains(verb.ToLowerInvariant());
+        new[] { "help", "screen", "frames", "key", "pad", "click", "type", "enter", "password", "server", "drop", "leave", "select", "convert" }.Contains(verb.ToLowerInvariant());
 
     private static (string Head, string Tail) Split(string text)
     {

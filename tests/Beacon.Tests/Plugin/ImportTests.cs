@@ -3,7 +3,6 @@ using ZalraRia.Beacon.Conversion;
 using ZalraRia.Beacon.Runtime;
 using ZalraRia.Beacon.Secrets;
 using ZalraRia.Beacon.Servers;
-using ZalraRia.Cyribex.Crucible;
 using Xunit;
 using static Beacon.Tests.PluginCollection;
 
@@ -117,22 +116,23 @@ public sealed class ImportTests : IDisposable
         Assert.Equal(Yaml.Replace("hunter2", "\"\""), File.ReadAllText(YamlPath));
     }
 
+    // Crucible's conversion screen, from the start: open (preview), accept (apply the preview last shown, with the backup).
     [Fact]
     public void Conversion_applies_a_current_preview_with_a_backup_and_refuses_a_stale_one()
     {
         using Session session = Session.Start(folder);
-        object stale = CyribexConversion.Preview("beacon.autoconnector")!;
+        Assert.Contains("No conversion other.id is registered.", session.Run("convert other.id"));
+        Assert.Contains("1 to add, 2 to skip", session.Run("convert beacon.autoconnector"));
         File.AppendAllText(YamlPath, "- name: Late\n  address: late.example.org:2456\n");
-        object preview = CyribexConversion.Preview("beacon.autoconnector")!;
-        Assert.Equal(En["import_preview_again"], CyribexConversion.Apply("beacon.autoconnector", stale, backup: true).ToString());
-        Assert.False(File.Exists(JsonPath + ".bak"));
+        Assert.Contains(En["import_preview_again"], session.Run("convert beacon.autoconnector apply"));
+        Assert.Equal(Saved, File.ReadAllText(JsonPath));
 
-        Assert.Contains("2 to add, 2 to skip", preview.ToString());
-        object result = CyribexConversion.Apply("beacon.autoconnector", preview, backup: true);
-        Assert.Contains(string.Format(En["import_done"], 2, 2), result.ToString());
+        Assert.Contains("2 to add, 2 to skip", session.Run("convert beacon.autoconnector"));
+        Assert.Contains(string.Format(En["import_done"], 2, 2), session.Run("convert beacon.autoconnector apply"));
         Assert.Equal(Saved, File.ReadAllText(JsonPath + ".bak"));
         Assert.Equal(3, ServerListCodec.Read(File.ReadAllText(JsonPath)).Count);
-        Assert.Equal(En["import_preview_again"], CyribexConversion.Apply("beacon.autoconnector", result, backup: true).ToString());
+        Assert.Contains(En["import_preview_again"], session.Run("convert beacon.autoconnector apply"));
+        Assert.Equal(Saved, File.ReadAllText(JsonPath + ".bak"));
         SavePasswords(session);
     }
 

@@ -66,6 +66,7 @@ public sealed class StartTests : IDisposable
             Assert.Contains(Status(0), session.Run("beacon status"));
             session.Run("click Start");
             session.Run("click Meadworks_Beacon");
+            Assert.Contains(En["ui_read_only"], Session.Screen());
             foreach (string action in new[] { "click add", "type name Home", "type address 127.0.0.1:2456", "click Save" })
                 session.Run(action);
         }
