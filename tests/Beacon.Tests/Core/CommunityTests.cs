@@ -46,6 +46,7 @@ public class CommunityTests
     [InlineData("most recent new viewers", "Dev")]
     [InlineData("which newcomers came back this month", "Ben")]
     [InlineData("who's been in 3 of my last 4 lives", "Ana,Ben")]
+    [InlineData("who shows up at least 3 times this month", "Ana,Ben")]
     [InlineData("who are my regulars", "Ana")]
     [InlineData("who became a regular this month", "")]
     [InlineData("who commented yesterday", "Ana")]

@@ -49,8 +49,9 @@ public static class AskCommunity
         if (intent.Metric == CommunityQueryMetric.WatchTime) return CommunityAnswer.UnsupportedWatchTime;
         if (intent.LastLives is null && intent.Period is null) return CommunityAnswer.Unsupported;
         var laterLineupMatch = Regex.Match(Normalize(query), @"\bat least\s+(\d+)\s+times\b");
+        int laterMinimum = 0;
         // A minimum over 100 or too large to parse makes the question unsupported.
-        if (laterLineupMatch.Success && (!int.TryParse(laterLineupMatch.Groups[1].Value, out var laterMinimum) || laterMinimum > MaxLimit))
+        if (laterLineupMatch.Success && (!int.TryParse(laterLineupMatch.Groups[1].Value, out laterMinimum) || laterMinimum > MaxLimit))
             return CommunityAnswer.Unsupported;
         // Only LIVEs that had ended by now are counted, duplicate session ids keep their first
         // occurrence, and ordering by end then start gives the index order that the return and
@@ -105,6 +106,7 @@ public static class AskCommunity
             // seen in some LIVE; ties sort by display name ignoring case.
             var totals = history.ActivityCounts.Where(x => ids.Contains(x.SessionId) && x.Type == type && people.ContainsKey(x.ViewerId))
                 .GroupBy(x => x.ViewerId).Select(x => (Id: x.Key, Count: x.Sum(y => y.Count))).OrderByDescending(x => x.Count).ThenBy(Name, StringComparer.OrdinalIgnoreCase).ToArray();
+            if (laterLineupMatch.Success) totals = totals.Where(x => x.Count >= laterMinimum).ToArray();
             var noun = intent.Metric switch
             {
                 CommunityQueryMetric.Comments => "comments",
@@ -151,6 +153,7 @@ public static class AskCommunity
                 if (!int.TryParse(ordinalMatch.Groups[1].Value, out var minimum) || minimum < 1 || minimum > selected.Length) return CommunityAnswer.Unsupported;
                 top = top.Where(x => x.Count >= minimum).ToArray();
             }
+            if (laterLineupMatch.Success) top = top.Where(x => x.Count >= laterMinimum).ToArray();
             if (person is not null)
             {
                 var ids = ResolvePeople(person, people, history.Aliases).ToHashSet();
