@@ -51,6 +51,7 @@ public sealed class RecallTests
         var search = new AskWelriTiaSearchService();
         var dog = Assert.Single(search.Search(Creator, [sam, jo], "who has a dog?"));
         Assert.Equal((sam.Id, max.Id, "Dog named Max"), (dog.ViewerId, dog.MemoryId, dog.MemoryText));
+        Assert.Equal(max.Id, Assert.Single(search.Search(Creator, [sam, jo], "what does Sam say about his dog?")).MemoryId);
         Assert.Empty(search.Search(Guid.NewGuid(), [sam, jo], "who has a dog?"));
         Assert.Empty(search.Search(Creator, [sam, jo], "   "));
     }

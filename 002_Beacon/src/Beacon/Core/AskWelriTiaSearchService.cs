@@ -71,7 +71,7 @@ public sealed partial class AskWelriTiaSearchService
             : null;
         // Month and "soon/next" words are handled by the date filters, so they are removed from
         // the terms that must appear in the memory text.
-        var terms = queryWords.Where(x => !StopWords.Contains(x) && !nameWords.Contains(x)
+        var terms = queryWords.Where(x => !StopWords.Contains(x) && !StopWords.Any(s => Stem(s) == x) && !nameWords.Contains(x)
             && (month is null || MonthNumber(x) is null)
             && (!wantsUpcomingBirthday || !IsUpcomingTerm(x))).Distinct().ToList();
         // A named viewer with no other terms, or a "tell me about" question, returns all of that
@@ -198,7 +198,7 @@ public sealed partial class AskWelriTiaSearchService
     {
         // Padding with spaces makes the Contains check match whole words only, so "ann" does not
         // match inside "joanna".
-        var normalizedQuery = " " + Normalize(query) + " ";
+        var normalizedQuery = " " + string.Join(' ', queryWords) + " ";
         var exact = viewers.Select(viewer => MatchName(viewer, normalizedQuery, queryWords, fuzzy: false))
             .Where(x => x is not null).Select(x => x!).ToList();
         // Exact name hits win. A fuzzy hit is accepted only when exactly one viewer matches, to
@@ -222,7 +222,7 @@ public sealed partial class AskWelriTiaSearchService
             var words = Words(candidate!);
             // Names made only of stop words, such as "hi", are skipped; they would match almost
             // any question.
-            if (words.Count == 0 || words.All(StopWords.Contains)) continue;
+            if (words.Count == 0 || words.All(x => StopWords.Contains(x) || StopWords.Any(s => Stem(s) == x))) continue;
             var phrase = string.Join(' ', words);
             if (!fuzzy && normalizedQuery.Contains(" " + phrase + " ", StringComparison.Ordinal))
                 return new NamedViewer(viewer, words);
