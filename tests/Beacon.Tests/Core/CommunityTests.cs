@@ -115,7 +115,7 @@ public class CommunityTests
         Assert.Equal(Data.Sessions[^1].Id, snap.LatestSession!.SessionId);
         Assert.Empty(snap.Comparisons);
         var all = CommunityBuilder.Build(Data.Recaps, CommunityRange.AllTime, Now);
-        Assert.Equal((5, 0, 5, 4), (all.UniquePeople, all.ReturningPeople, all.NewPeople, all.NewcomersWhoCameBack));
+        Assert.Equal((5, 0, 0, 0, null), (all.UniquePeople, all.ReturningPeople, all.NewPeople, all.NewcomersWhoCameBack, all.RangeStartedAt));
     }
 
     static readonly string[] Fresh = ["12-01 A B C D E", "12-03 A B F", "12-09 A B C G H I", "12-12 A D"];

@@ -79,7 +79,7 @@ public static class CommunityBuilder
         CommunityRange.Last7Days => now.AddDays(-7),
         CommunityRange.Last30Days => now.AddDays(-30),
         CommunityRange.Last90Days => now.AddDays(-90),
-        CommunityRange.AllTime => DateTimeOffset.MinValue,
+        CommunityRange.AllTime => null,
         _ => now.AddDays(-30)
     };
 
