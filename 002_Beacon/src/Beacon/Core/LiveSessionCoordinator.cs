@@ -67,8 +67,16 @@ public sealed class LiveSessionCoordinator
     /// <summary>Forgets an ended session so a later stream can reuse the same id if it must.</summary>
     public void End(Guid sessionId)
     {
-        // Touches the set without the gate, so it must not race with EnsureAsync.
-        _ensured.Remove(sessionId);
+        // Takes the gate so it cannot race with EnsureAsync on the set.
+        _gate.Wait();
+        try
+        {
+            _ensured.Remove(sessionId);
+        }
+        finally
+        {
+            _gate.Release();
+        }
     }
 
     /// <summary>Completes the session in the store and forgets it.</summary>
