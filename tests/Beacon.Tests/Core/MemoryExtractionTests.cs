@@ -17,6 +17,7 @@ public sealed class MemoryExtractionTests
             new MemoryExtractionContext(new ViewerProfile(), "I start my new job at the bakery next Monday", [], [], [], Now, Guid.NewGuid(), Now),
             new MemoryIntelligenceSettings()));
         Assert.Equal(MemoryCategory.Work, job.Category);
+        Assert.Equal(MemoryCategory.Work, Assert.Single(await ExtractAsync("I fix cars for a living")).Category);
         Assert.Equal(new DateTimeOffset(2026, 12, 21, 0, 0, 0, TimeSpan.Zero), job.FollowUpAt);
         Assert.Null(job.ExpiresAt);
 

@@ -608,7 +608,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
             RegexOptions.IgnoreCase) || EducationSemanticFrame.IsViewerState(classificationScope))
             return MemoryCategory.Education;
         if (Regex.IsMatch(normalized,
-            @"\b(job|jobs|work|works|working|worked|interview|promotion|hired|career|company|boss|shift|shifts|overtime|paycheck|barista|nurse|teacher|waiter|waitress|cashier|driver|manager|engineer)\b|\b(?:start|starts|started|starting|hired|quit|left|works?)\s+at\b|\b(?:i|we)\s+\p{L}(?:\s+\p{L}+){0,6}\s+for\s+a\s+living\b",
+            @"\b(job|jobs|work|works|working|worked|interview|promotion|hired|career|company|boss|shift|shifts|overtime|paycheck|barista|nurse|teacher|waiter|waitress|cashier|driver|manager|engineer)\b|\b(?:start|starts|started|starting|hired|quit|left|works?)\s+at\b|(?:\b(?:i|we)\s+|^)\p{L}+(?:\s+\p{L}+){0,6}\s+for\s+a\s+living\b(?!\s+room)",
             RegexOptions.IgnoreCase) || CareerSemanticFrame.IsViewerCredential(classificationScope))
             return MemoryCategory.Work;
         if (Regex.IsMatch(normalized, @"\b(birthday|bday|turning)\b", RegexOptions.IgnoreCase)) return MemoryCategory.Birthday;
