@@ -131,6 +131,7 @@ public sealed class CoachTests
         Assert.Empty(LocalTopicExtractor.Extract("  "));
         Assert.Empty(LocalTopicExtractor.Extract("biotech hightech"));
         Assert.Equal("marvel rivals", LocalTopicExtractor.Normalize("Marvel  Rivals!"));
+        Assert.Equal(["Mouse:2"], LocalTopicExtractor.Extract("mouse mouse.").Select(x => $"{x.Label}:{x.Mentions}"));
     }
 
     [Fact]

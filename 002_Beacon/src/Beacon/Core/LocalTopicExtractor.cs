@@ -25,7 +25,7 @@ public static partial class LocalTopicExtractor
         var stop = Stop;
         // Ties on frequency fall back to alphabetical order, so the three chosen words are stable
         // for the same transcript.
-        foreach (var raw in Word().Matches(normalized).Select(x => x.Value).Where(x => x.Length >= 5 && !stop.Contains(x)).GroupBy(x => x, StringComparer.OrdinalIgnoreCase).Where(g => g.Count() >= 2).OrderByDescending(g => g.Count()).ThenBy(g => g.Key).Take(3))
+        foreach (var raw in Word().Matches(normalized).Select(x => x.Value.TrimEnd('.')).Where(x => x.Length >= 5 && !stop.Contains(x)).GroupBy(x => x, StringComparer.OrdinalIgnoreCase).Where(g => g.Count() >= 2).OrderByDescending(g => g.Count()).ThenBy(g => g.Key).Take(3))
         {
             var label = char.ToUpperInvariant(raw.Key[0]) + raw.Key[1..];
             // TryAdd keeps a known label when a frequent word capitalizes to the same text, e.g.
