@@ -67,6 +67,7 @@ public sealed class MemoryExtractionTests
     [InlineData("i'm hardstuck in silver 2 for 3 months", null)]
     [InlineData("i get up at 4 every day for my shift at the bakery", "Get up at 4 every day for my shift at the bakery")]
     [InlineData("interview tomorrow", "Interview is tomorrow")]
+    [InlineData("my flight lands on Friday", "Flight lands on Friday")]
     [InlineData("new job!", "New job")]
     [InlineData("I moved to Leeds", "Moved to Leeds")]
     [InlineData("have a car now", "Have a car now")]

@@ -408,7 +408,7 @@ namespace Beacon.Core
                 "kick off" or "kicks off"=>"kicks off",
                 "opens" or "open"=>"opens",
                 "moves" or "move"=>"moves",
-                "lands" or "land"=>"falls",
+                "lands" or "land"=>"lands",
                 _=>"is"
             };
         }
