@@ -72,6 +72,7 @@ public sealed class MemoryExtractionTests
     [InlineData("I moved to Leeds", "Moved to Leeds")]
     [InlineData("have a car now", "Have a car now")]
     [InlineData("allergic to peanuts", "Allergic to peanuts")]
+    [InlineData("I quit smoking a year ago", "Quit smoking a year ago")]
     [InlineData("my sister is a nurse", "Sister is a nurse")]
     [InlineData("moved back to Ohio", "Moved back to Ohio")]
     [InlineData("my hair is blue", "Hair is blue")]

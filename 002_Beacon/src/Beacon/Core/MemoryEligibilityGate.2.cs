@@ -421,7 +421,7 @@ public static partial class MemoryEligibilityGate
             (ElapsedSpanAgoRegex().IsMatch(core) || SpelledElapsedSpanAgoRegex().IsMatch(core)) &&
             !Regex.IsMatch(
                 core,
-                @"\b(?:quit|quitting|stopped|stopping|gave|giving|dropped|dropping)\s+(?:up\s+)?(?:\p{L}[\p{L}'-]*\s+){0,2}?(?:the|a|an|my|our)\b",
+                @"\b(?:quit|quitting|stopped|stopping|gave|giving|dropped|dropping)\s+(?:up\s+)?(?:\p{L}[\p{L}'-]*\s+){0,2}?(?:the|a|an|my|our)\b(?!\s+(?:few\s+|couple\s+(?:of\s+)?)?(?:days?|weeks?|months?|years?)\s+ago\b)",
                 RegexOptions.IgnoreCase);
         var switchedActivity =
             CessationVerbRegex().IsMatch(core) &&
