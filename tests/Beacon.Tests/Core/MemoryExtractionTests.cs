@@ -75,6 +75,7 @@ public sealed class MemoryExtractionTests
     [InlineData("I quit smoking a year ago", "Quit smoking a year ago")]
     [InlineData("my sister is a nurse", "Sister is a nurse")]
     [InlineData("moved back to Ohio", "Moved back to Ohio")]
+    [InlineData("it's been 3 years since my move", "3 years since my move")]
     [InlineData("my hair is blue", "Hair is blue")]
     public async Task Only_what_is_worth_keeping_is_remembered(string line, string? summary)
     {

@@ -81,7 +81,7 @@ namespace Beacon.Core
             "\\b(?<noun>place|apartment|house|home|room|spot|area|neighborhood|neighbourhood|city|town|state|country|school|campus|office|studio|dorm|lot|building)\\s+there\\b",
             RegexOptions.IgnoreCase);
         private static readonly Regex ExpletiveDurationOpening=new(
-            "^(?:it|that)\\s+(?:(?:has|have)\\s+been|['’]s\\s+been|was|is)\\s+(?=(?:(?:about|almost|nearly|over|just|around)\\s+)?(?:\\d+|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|a\\s+couple|a\\s+few|several|many)\\s+(?:days?|weeks?|months?|years?|decades?)\\b)",
+            "^(?:it|that)(?:\\s+(?:(?:has|have)\\s+been|was|is)|['’]s\\s+been)\\s+(?=(?:(?:about|almost|nearly|over|just|around)\\s+)?(?:\\d+|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|a\\s+couple|a\\s+few|several|many)\\s+(?:days?|weeks?|months?|years?|decades?)\\b)",
             RegexOptions.IgnoreCase);
         private static readonly Regex DemonstrativeComment=new(
             "(,\\s*)(?:that|those)\\s+(?:was|were)\\s+",RegexOptions.IgnoreCase);

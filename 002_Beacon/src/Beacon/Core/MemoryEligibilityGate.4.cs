@@ -231,7 +231,7 @@ public static partial class MemoryEligibilityGate
     /// or a year from 1900 to 2099, so "it's been 3 years since my move" matches.
     /// </summary>
     [GeneratedRegex(
-        @"^\s*it\s+(?:(?:has|have)\s+been|['’]s\s+been|was|is)\s+(?:(?:about|almost|nearly|over|just|around)\s+)?(?:\d+|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|a\s+couple(?:\s+of)?|a\s+few|several|many)\s+(?:days?|weeks?|months?|years?|decades?)\s+since\s+(?:(?:my|our)\s+[\p{L}]|(?:i|we)\s+[\p{L}]|(?:19|20)\d{2}\b)",
+        @"^\s*it(?:\s+(?:(?:has|have)\s+been|was|is)|['’]s\s+been)\s+(?:(?:about|almost|nearly|over|just|around)\s+)?(?:\d+|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|a\s+couple(?:\s+of)?|a\s+few|several|many)\s+(?:days?|weeks?|months?|years?|decades?)\s+since\s+(?:(?:my|our)\s+[\p{L}]|(?:i|we)\s+[\p{L}]|(?:19|20)\d{2}\b)",
         RegexOptions.IgnoreCase)]
     private static partial Regex ImpersonalElapsedSpanRegex();
 

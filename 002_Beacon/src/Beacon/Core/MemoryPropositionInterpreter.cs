@@ -467,7 +467,7 @@ public static partial class MemoryPropositionInterpreter
     [GeneratedRegex(@"\bfell\s+through\b|\bcall(?:ed)?\s+(?:it\s+)?off\b|\b(?:is|are|was|were)\s+(?:called\s+)?off\b(?!\s+(?:to|of|for|with|on|at|work)\b)|\b(?:got|was|were|been)\s+(?:cancelled|canceled|scrapped)\b|\bdid(?:n['’]?t|\s+not)\s+happen\b|\bisn['’]?t\s+(?:happening|going\s+to\s+happen)\b|\bnot\s+happening\b|\bno\s+longer\s+happening\b", RegexOptions.IgnoreCase)]
     private static partial Regex AbandonedCommitmentRegex();
 
-    [GeneratedRegex(@"^\s*it\s+(?:(?:has|have)\s+been|['’]s\s+been|was|is)\s+(?:(?:about|almost|nearly|over|just|around)\s+)?(?:\d+|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|a\s+couple(?:\s+of)?|a\s+few|several|many)\s+(?:days?|weeks?|months?|years?|decades?)\b", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"^\s*it(?:\s+(?:(?:has|have)\s+been|was|is)|['’]s\s+been)\s+(?:(?:about|almost|nearly|over|just|around)\s+)?(?:\d+|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|a\s+couple(?:\s+of)?|a\s+few|several|many)\s+(?:days?|weeks?|months?|years?|decades?)\b", RegexOptions.IgnoreCase)]
     private static partial Regex ExpletiveDurationSubjectRegex();
 
     [GeneratedRegex(@"\b(?:if\s+i|if\s+we|if\s+they|if\s+that|hypothetically|in\s+theory|i(?:'d|\s+would)|we(?:'d|\s+would)|suppose\s+i)\b", RegexOptions.IgnoreCase)]
