@@ -70,6 +70,7 @@ public sealed class MemoryExtractionTests
     [InlineData("my flight lands on Friday", "Flight lands on Friday")]
     [InlineData("new job!", "New job")]
     [InlineData("I moved to Leeds", "Moved to Leeds")]
+    [InlineData("I lost about twenty pounds", "Lost about twenty pounds")]
     [InlineData("have a car now", "Have a car now")]
     [InlineData("allergic to peanuts", "Allergic to peanuts")]
     [InlineData("I quit smoking a year ago", "Quit smoking a year ago")]

@@ -91,7 +91,7 @@ namespace Beacon.Core
         /// <summary>
         /// Digits may touch the unit: "20lbs" and "20 lbs" both match because the gap is \s*.
         /// </summary>
-        [GeneratedRegex(@"\b(?:i|we)\s+(?:lost|gained|dropped|put\s+on)\s+(?:about\s+|almost\s+|nearly\s+|over\s+|\d+|ten|twenty|thirty|forty|fifty|sixty|seventy|eighty|ninety|one\s+hundred|a\s+lot\s+of)\s*(?:pounds|lbs|kilos|kilograms)\b", RegexOptions.IgnoreCase)]
+        [GeneratedRegex(@"\b(?:i|we)\s+(?:lost|gained|dropped|put\s+on)\s+(?:about\s+|almost\s+|nearly\s+|over\s+)?(?:\d+|ten|twenty|thirty|forty|fifty|sixty|seventy|eighty|ninety|one\s+hundred|a\s+lot\s+of)\s*(?:pounds|lbs|kilos|kilograms)\b", RegexOptions.IgnoreCase)]
         private static partial Regex FitnessProgressMilestoneRegex();
 
         /// <summary>
