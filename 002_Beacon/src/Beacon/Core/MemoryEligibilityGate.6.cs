@@ -38,7 +38,7 @@ public static partial class MemoryEligibilityGate
     /// </summary>
     [GeneratedRegex(
         @"\b(?:is\s+(?:in|from|recovering|turning)|just\s+(?:got|had)|starts?|started|begins?|began|graduated|graduating|retired|recovering|turns?|turning)\b"
-        + @"|\b(?:getting|got|gotten|is|are|was|were|has|have|had)\s+(?:an?\s+)?(?:engaged|married|promoted|hired|separated|divorce)\b"
+        + @"|\b(?:getting|got|gotten|is|are|was|were|has|have|had)\s+(?:an?\s+)?(?:engaged|married|promoted|hired|separated|divorced?)\b"
         + @"|\bgot\s+accepted\b"
         + @"|\bwas\s+accepted\b"
         + @"|\bgot\s+(?:his|her|their)\s+(?:driver['’]?s|driving)\s+licen[cs]e\b"
@@ -181,13 +181,14 @@ public static partial class MemoryEligibilityGate
         @"\b(?:me\s+and\s+(?:my|our)\s+\p{L}+|(?:my|our)\s+\p{L}+\s+and\s+(?:i|me))\s+(?:have\s+|has\s+)?(?:broke\s+up|broken\s+up|split\s+up|separated|are\s+getting\s+(?:a\s+)?divorc(?:e|ed)|got\s+(?:a\s+)?divorc(?:e|ed))\b"
         + @"|\b\p{Lu}[\p{L}']+\s+and\s+(?:i|we)\s+(?:have\s+)?(?:broke\s+up|broken\s+up|split\s+up|separated)\b"
         + @"|\bme\s+and\s+\p{L}[\p{L}']+\s+(?:have\s+)?(?:broke\s+up|broken\s+up|split\s+up|separated)\b"
-        + @"|\b(?:i|we)\s+(?:just\s+)?(?:broke\s+up|split\s+up|got\s+divorced|am\s+getting\s+(?:a\s+)?divorced|am\s+divorced\s+now)\b",
+        + @"|\b(?:i|we)\s+(?:just\s+)?(?:broke\s+up|split\s+up|got\s+divorced|am\s+getting\s+(?:a\s+)?divorc(?:e|ed)|am\s+divorced\s+now)\b"
+        + @"|\bi['’]?m\s+(?:getting\s+(?:a\s+)?divorc(?:e|ed)|divorced\s+now)\b",
         RegexOptions.IgnoreCase)]
     private static partial Regex RelationshipEndRegex();
 
     [GeneratedRegex(
         @"\b(?:i|we)\s+(?:do(?:\s+not)?|don'?t|dont|cannot|cant|can'?t|couldnt|will\s+not|won'?t)\s+(?:eat|eats|eating|drink|drinks|drinking|have|haves|having|consume|consumes|consuming|touch|tolerate|handle|process|drive|drives|driving|watch|play|go)\b"
-        + @"|\b(?:(?:i|we)\s+(?:am|are|is|was|were)|i['’]?m|im|we['’]?re)\s+(?:not\s+)?\p{L}[-\s]*(?:intolerant|allergic|averse)\b"
+        + @"|\b(?:(?:i|we)\s+(?:am|are|is|was|were)|i['’]?m|im|we['’]?re)\s+(?:not\s+)?(?:\p{L}+[-\s]+)?(?:intolerant|allergic|averse)\b"
         + @"|\b(?:i|we)\s+(?:avoid|refuse|stay\s+away\s+from|steer\s+clear\s+of)\b"
         + @"|\b(?:(?:i|we)\s+(?:am|are)|i['’]?m|im|we['’]?re)\s+(?:\p{L}+ly\s+)?(?:allergic\s+to|lactose\s+intolerant|gluten\s+intolerant|coeliac|celiac|diabetic|asthmatic|vegetarian|vegan|pescatarian)\b"
         + @"|\b(?:i|we)\s+(?:haven['’]?t|hasn['’]?t|have\s+not|has\s+not)\s+(?:had|drunk|drank|eaten|ate|touched|used|gotten|got|played|gone|went)\b[^.!?;]{0,30}\b(?:in\s+(?:(?:one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|\d+)\s+)(?:years?|months?)|since\s+(?:\d{4}|(?:the\s+)?(?:last|past|spring|summer|fall|autumn|winter|january|february|march|april|may|june|july|august|september|october|november|december)|(?:one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|\d+)\s+(?:days?|weeks?|months?|years?)))\b",
