@@ -118,7 +118,7 @@ public static partial class MemoryEligibilityGate
     /// matches.
     /// </summary>
     [System.Text.RegularExpressions.GeneratedRegex(
-        @"^\s*(?:(?:i|we)\s+)?(?:tak(?:e|ing|ook)|rid(?:e|ing|den))\s+(?:the\s+)?(?:bus|train|subway|metro)\b[^.!?;]{0,45}\b(?:home|to\s+[\p{L}][\p{L}'’-]*)\b[^.!?;]{0,35}\b(?:today|tonight|yesterday|tomorrow|this\s+(?:morning|afternoon|evening))\b",
+        @"^\s*(?:(?:i|we)\s+)?(?:tak(?:e|ing)|took|rid(?:e|ing|den))\s+(?:the\s+)?(?:bus|train|subway|metro)\b[^.!?;]{0,45}\b(?:home|to\s+[\p{L}][\p{L}'’-]*)\b[^.!?;]{0,35}\b(?:today|tonight|yesterday|tomorrow|this\s+(?:morning|afternoon|evening))\b",
         System.Text.RegularExpressions.RegexOptions.IgnoreCase)]
     private static partial System.Text.RegularExpressions.Regex TemporaryTransitFrameRegex();
 
