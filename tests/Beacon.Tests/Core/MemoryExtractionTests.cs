@@ -31,6 +31,7 @@ public sealed class MemoryExtractionTests
         Assert.Equal(MemoryCategory.UpcomingEvents, game.Category);
         Assert.Equal(new DateTimeOffset(2026, 12, 26, 0, 0, 0, TimeSpan.Zero), game.FollowUpAt);
         Assert.Equal(game.FollowUpAt!.Value.AddDays(14), game.ExpiresAt);
+        Assert.Null(Assert.Single(await ExtractAsync("I have piano lessons a couple of times a week starting next Monday")).FollowUpAt);
     }
 
     [Fact]
