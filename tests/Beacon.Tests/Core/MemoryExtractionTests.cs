@@ -41,6 +41,7 @@ public sealed class MemoryExtractionTests
         Assert.True(dog.IsUseful);
         Assert.Equal(MemorySubjectRole.ViewerRelationship, dog.SubjectRole);
         Assert.False(MemoryEligibilityGate.Evaluate("hey everyone!!").IsUseful);
+        Assert.False(MemorySemanticIntegrity.IsEntailed("Dog named Max hates walks", "my dog Max loves walks"));
     }
 
     [Theory]

@@ -160,8 +160,21 @@ public static partial class MemorySemanticIntegrity
         var match = PossessedDependentIdentityRegex().Match(evidence);
         if (!match.Success) return false;
         var proposalTokens = MeaningTokens(proposedMemory);
-        return proposalTokens.Contains(CanonicalMeaningToken(match.Groups[1].Value.ToLowerInvariant()))
-            && proposalTokens.Contains(CanonicalMeaningToken(match.Groups[2].Value.ToLowerInvariant()));
+        var kind = CanonicalMeaningToken(match.Groups[1].Value.ToLowerInvariant());
+        var name = CanonicalMeaningToken(match.Groups[2].Value.ToLowerInvariant());
+        return proposalTokens.Contains(kind)
+            && proposalTokens.Contains(name)
+            && GroundsDependentPayload(proposedMemory, evidence, proposalTokens, kind, name);
+    }
+
+    private static bool GroundsDependentPayload(string proposedMemory, string evidence, HashSet<string> proposalTokens, params string[] identityTokens)
+    {
+        var payload = proposalTokens
+            .Where(t => !identityTokens.Contains(t, StringComparer.OrdinalIgnoreCase) && t is not ("name" or "own" or "owns"))
+            .ToList();
+        if (payload.Count == 0) return true;
+        var evidenceTokens = MeaningTokens(evidence);
+        return payload.All(evidenceTokens.Contains) && !PolarityContradicts(proposedMemory, evidence);
     }
 
     private static bool PreservesIndependentDependentCount(string proposedMemory, string evidence)
@@ -169,8 +182,11 @@ public static partial class MemorySemanticIntegrity
         var match = PossessedDependentCountRegex().Match(evidence);
         if (!match.Success) return false;
         var proposalTokens = MeaningTokens(proposedMemory);
-        return proposalTokens.Contains(CanonicalMeaningToken(match.Groups[1].Value.ToLowerInvariant()))
-            && proposalTokens.Contains(CanonicalMeaningToken(match.Groups[2].Value.ToLowerInvariant()));
+        var count = CanonicalMeaningToken(match.Groups[1].Value.ToLowerInvariant());
+        var kind = CanonicalMeaningToken(match.Groups[2].Value.ToLowerInvariant());
+        return proposalTokens.Contains(count)
+            && proposalTokens.Contains(kind)
+            && GroundsDependentPayload(proposedMemory, evidence, proposalTokens, count, kind);
     }
 
     private static bool PreservesIndependentDependentOwnership(string proposedMemory, string evidence)
