@@ -100,6 +100,7 @@ public sealed class MemoryExtractionTests
         var reading = MemoryStateTransition.Read("actually his name is Rex");
         Assert.Equal((MemoryTransitionKind.Correction, MemoryDetailSlot.Name, "Rex", true), (reading.Kind, reading.DetailSlot, reading.DetailValue, reading.IsRepair));
         Assert.Equal(MemoryTransitionKind.Retraction, MemoryStateTransition.Read("the interview got cancelled").Kind);
+        Assert.Equal("Dog named Rex, sixteen", MemoryStateTransition.MergeDetail("Dog named Rex, 3", MemoryDetailSlot.Age, "sixteen"));
 
         var denver = Memory(MemoryCategory.BroadLocation, "Lives in Denver");
         var moved = new MemoryCandidate(MemoryCategory.BroadLocation, "Moved to Austin", "", "I moved to Austin", .9m, .9m, SensitivityLevel.Normal, null, null, false, "");

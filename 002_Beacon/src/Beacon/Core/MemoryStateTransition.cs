@@ -356,7 +356,7 @@ public static partial class MemoryStateTransition
         if (!AnaphoricSubjectRegex().IsMatch(trimmed))
             return trimmed;
 
-        var subject = WordRegex().Matches(targetText).FirstOrDefault()?.Value;
+        var subject = WordRegex().Matches(targetText).Select(m => m.Value).FirstOrDefault(w => !w.Equals("my", StringComparison.OrdinalIgnoreCase));
         // The first word of a target like "works at X" is a verb, not a subject. Substituting it
         // would give "my works", so the clause is left as it is.
         if (subject is null || ElidedSubjectVerbs.Contains(subject))
@@ -723,7 +723,7 @@ public static partial class MemoryStateTransition
     [GeneratedRegex(@"^(?:(?:he|she|they|it|his|her|their)\s*)?(?:(?:is|was|were|['’]?s|['’]?re|has\s+just|just\s+turn(?:ed|s)|turn(?:s|ing|ed))\s*)*(?:about|almost|nearly|just|only|over)?\s*(?<n>\d{1,2}|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|thirteen|fourteen|fifteen|sixteen|seventeen|eighteen|nineteen|twenty)\s*(?:years?\s*old|yrs?\.?)?\s*(?<rest>(?:in|on|by|before|around|this|next|last)\b[^,.;!?]*)?$", RegexOptions.IgnoreCase)]
     private static partial Regex AnaphoricAgeRegex();
 
-    [GeneratedRegex(@"^(?:(?:he|she|they|it|his|her|their)[\p{P}\s]*)", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"^(?:(?:he|she|they|it|his|her|their)\b[\p{P}\s]*)", RegexOptions.IgnoreCase)]
     private static partial Regex AnaphoricSubjectRegex();
 
     [GeneratedRegex(@"^(?:(?:he|she|they|it|his|her|their)(?:['’]s)?\s*)?(?:is|was|were|['’]s)?\s*(?:really\s+|actually\s+)?(?:(?:name\s+(?:is|was))|called|named)\s+(?<n>[\p{L}][\p{L}']{1,30})\s*$", RegexOptions.IgnoreCase)]
@@ -738,7 +738,7 @@ public static partial class MemoryStateTransition
     [GeneratedRegex(@"\b(?:named|called)\s+(?<n>[\p{L}][\p{L}']{1,30})", RegexOptions.IgnoreCase)]
     private static partial Regex NameInSummaryRegex();
 
-    [GeneratedRegex(@"\d{1,2}|one|two|three|four|five|six|seven|eight|nine|ten|eleven|twelve|thirteen|fourteen|fifteen|sixteen|seventeen|eighteen|nineteen|twenty", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"\d{1,2}|eleven|twelve|thirteen|fourteen|fifteen|sixteen|seventeen|eighteen|nineteen|twenty|one|two|three|four|five|six|seven|eight|nine|ten", RegexOptions.IgnoreCase)]
     private static partial Regex AgeNumberRegex();
 
     [GeneratedRegex(@"\b(?:not|never)\b|n['’]t\b|\bno\s+(?!wait\b|sorry\b|thanks\b|problem\b|my\s+bad\b)\p{L}", RegexOptions.IgnoreCase)]
