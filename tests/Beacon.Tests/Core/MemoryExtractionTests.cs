@@ -63,6 +63,7 @@ public sealed class MemoryExtractionTests
     [InlineData("joined the stream!", null)]
     [InlineData("my recital was last Saturday", null)]
     [InlineData("i'm in bed now lol", null)]
+    [InlineData("I'm broke after getting a dog", null)]
     [InlineData("my setup is trash", null)]
     [InlineData("i brush my teeth every morning", null)]
     [InlineData("i mow the lawn every saturday", null)]

@@ -126,7 +126,7 @@ internal static class FigurativeLanguageGuard
     private static readonly Regex Laughter = new(@"\b(?:lol|lmao|lmfao|haha+|hehe+|rofl)\b", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
     private static readonly Regex DeathHyperbole = new(
         @"\b(?:job|work|homework|assignment|boss(?:\s+fight)?|game|stream|test|exam|this\s+thing)\b[^.!?;]{0,45}\b(?:literally\s+)?(?:killing|murdering|killed|murdered|gave\s+me\s+cancer|aged\s+me)\b[^.!?;]{0,25}\bme\b" +
-        @"|\b(?:i|we)\s+(?:am|'m|are|'re)\s+(?:literally\s+)?(?:drowning\s+in|dead\s+from|dying\s+from)\b" +
+        @"|\b(?:i|we)(?:\s+am|'m|\s+are|'re)\s+(?:literally\s+)?(?:drowning\s+in|dead\s+from|dying\s+from)\b" +
         @"|\b(?:i|we)\s+died\s+from\s+(?:embarrassment|laughter|laughing|exhaustion)\b" +
         @"|\b(?:i|we)\s+survived\s+[^.!?;]{1,35}\bby\s+a\s+miracle\b",
         RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
@@ -153,7 +153,7 @@ internal static class FigurativeLanguageGuard
         @"|\b(?:my|our)\s+(?:dog|cat|pet)\s+(?:is\s+)?(?:basically\s+)?(?:my\s+)?therapist\b",
         RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
     private static readonly Regex FinancialExaggeration = new(
-        @"\b(?:i|we)\s+(?:am|'m|are|'re)\s+(?:homeless|bankrupt|broke)\b[^.!?;]{0,45}\bafter\s+(?:buying|getting|spending\s+on)\b",
+        @"\b(?:i|we)(?:\s+am|'m|\s+are|'re)\s+(?:homeless|bankrupt|broke)\b[^.!?;]{0,45}\bafter\s+(?:buying|getting|spending\s+on)\b",
         RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
     internal static bool IsFigurative(string value)
