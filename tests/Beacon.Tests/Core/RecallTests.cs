@@ -38,6 +38,7 @@ public sealed class RecallTests
     {
         Assert.Same(sam, MentionedViewerResolver.Resolve("@sam what's your dog called?", [sam, jo], jo));
         Assert.Null(MentionedViewerResolver.Resolve("what's your dog called?", [sam, jo], jo));
+        Assert.Equal("Sam", MentionedViewerResolver.NormalizeIdentity("𝐒𝐚𝐦"));
 
         var focus = ReferencedViewerFlow.Resolve(Comment(jo, "@sam what's your dog called?"), jo, [sam, jo], new MemoryRecallService());
         Assert.True(focus.Redirects);

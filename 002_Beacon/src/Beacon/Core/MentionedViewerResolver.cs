@@ -472,16 +472,24 @@ public static partial class MentionedViewerResolver
         // goes wherever styled and plain characters meet. For example, styled letters followed
         // directly by a plain "x" normalise to two words.
         bool? previousStyled = null;
-        foreach (var character in value)
+        for (var index = 0; index < value.Length; index++)
         {
-            var styled = IsStyled(character);
+            var character = value[index];
+            // A surrogate pair is taken as one character so that styled supplementary letters fold.
+            var text = char.IsSurrogatePair(value, index) ? value.Substring(index++, 2) : character.ToString();
+            var styled = text.Length == 2
+                ? !string.Equals(
+                    text.Normalize(NormalizationForm.FormKD),
+                    text.Normalize(NormalizationForm.FormD),
+                    StringComparison.Ordinal)
+                : IsStyled(character);
             if (previousStyled is { } previous && previous != styled)
                 builder.Append(' ');
             previousStyled = styled;
 
             // The FormKD decomposition can yield several characters for one styled character. Only
             // its letters and digits survive; combining marks are dropped.
-            foreach (var folded in styled ? character.ToString().Normalize(NormalizationForm.FormKD) : Single(character))
+            foreach (var folded in styled ? text.Normalize(NormalizationForm.FormKD) : Single(character))
             {
                 var category = char.GetUnicodeCategory(folded);
                 // Letters and digits are kept as they are; case is left to the OrdinalIgnoreCase
