@@ -45,7 +45,7 @@ public static class PreLiveBriefing
         foreach (var viewer in viewers)
         {
             // Reminders without a due time never appear here.
-            foreach (var reminder in viewer.Reminders.Where(r => r.DueAt is not null))
+            foreach (var reminder in viewer.Reminders.Where(r => r.DueAt is not null && !r.IsResolved))
             {
                 var due = reminder.DueAt!.Value;
 
