@@ -81,6 +81,7 @@ public sealed class MemoryExtractionTests
     [InlineData("moved back to Ohio", "Moved back to Ohio")]
     [InlineData("it's been 3 years since my move", "3 years since my move")]
     [InlineData("my hair is blue", "Hair is blue")]
+    [InlineData("my favourite game is Halo, actually it's Minecraft", "Favorite game is Minecraft")]
     public async Task Only_what_is_worth_keeping_is_remembered(string line, string? summary)
     {
         Assert.Equal(summary is not null, MemoryEligibilityGate.Evaluate(line).IsUseful);

@@ -425,7 +425,7 @@ public static partial class MemoryPropositionInterpreter
     [GeneratedRegex(@"^(?:i|i'm|im|i've|ive|we|we're|we've|weve)\s+[\p{L}]", RegexOptions.IgnoreCase)]
     private static partial Regex CorrectionClauseRegex();
 
-    [GeneratedRegex(@"^(?:it|that|this)\s+(?:is|was|will\s+be)\s+(.+)$", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"^(?:it|that|this)(?:\s+(?:is|was|will\s+be)|'s)\s+(.+)$", RegexOptions.IgnoreCase)]
     private static partial Regex CopularBackReferenceRegex();
 
     [GeneratedRegex(@"\b(?:like|liked|love|loved|hate|hated|prefer|preferred|enjoy|enjoyed|can(?:not|'t)\s+stand)\s+([^,;.!?]+?)(?=\s+(?:but|however|instead)\b|$)", RegexOptions.IgnoreCase)]

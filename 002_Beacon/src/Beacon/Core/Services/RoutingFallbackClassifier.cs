@@ -19,7 +19,7 @@ public sealed class RoutingFallbackClassifier
         RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
     private static readonly Regex CopulaStatementRegex = new(
-        @"^(?:it|that|this)\s+(?:is|was|will\s+be)\s+(.+)$",
+        @"^(?:it|that|this)(?:\s+(?:is|was|will\s+be)|'s)\s+(.+)$",
         RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
     private static readonly Regex PreferenceVerbRegex = new(
