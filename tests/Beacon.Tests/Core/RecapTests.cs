@@ -150,7 +150,7 @@ public class RecapTests
         summary.Record(Result(null, ChatEventType.Comment, "a long message from nobody that is not counted at all", false));
         summary.CardDisplayed(); summary.SuggestionAccepted(); summary.SuggestionDenied(); summary.FollowUpCreated(ana.Id);
         var built = summary.Build(T0.AddHours(2), interrupted: true);
-        Assert.Equal((sessionId, TimeSpan.FromHours(2), 2, 1, 2, 1, 1, true), (built.SessionId, built.Duration, built.UniqueCommenters, built.NewViewers, built.ReturningViewers, built.CardsDisplayed, built.CardsQueued, built.WasInterrupted));
+        Assert.Equal((sessionId, TimeSpan.FromHours(2), 2, 1, 1, 1, 1, true), (built.SessionId, built.Duration, built.UniqueCommenters, built.NewViewers, built.ReturningViewers, built.CardsDisplayed, built.CardsQueued, built.WasInterrupted));
         Assert.Equal((1, 1, 1, 1), (built.SuggestionsCreated, built.SuggestionsAccepted, built.SuggestionsDenied, built.FollowUpsCreated));
         Assert.Equal([ben.Id, ana.Id], built.ViewersWorthReviewing);
         Assert.Equal(["Ben: conversation worth reviewing"], built.ImportantConversations);

@@ -105,12 +105,12 @@ public sealed class SessionSummaryAccumulator(Guid sessionId, DateTimeOffset sta
             _commenters.Add(result.Viewer.Id);
         }
         // Every viewer result not flagged as newly created counts as returning, including results
-        // without diagnostics.
+        // without diagnostics, unless the viewer was already counted as new in this session.
         if (result.CardDiagnostics?.ViewerCreated == true)
         {
             _newViewers.Add(result.Viewer.Id);
         }
-        else
+        else if (!_newViewers.Contains(result.Viewer.Id))
         {
             _returningViewers.Add(result.Viewer.Id);
         }
