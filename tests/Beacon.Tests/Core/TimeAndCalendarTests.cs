@@ -14,6 +14,7 @@ public sealed class TimeAndCalendarTests
     {
         var parsed = TemporalPhraseParser.Parse("see you next Friday", Now);
         Assert.Equal((new DateTimeOffset(2026, 12, 25, 0, 0, 0, TimeSpan.Zero), "next Friday"), (parsed.NormalizedDate, parsed.OriginalWording));
+        Assert.Equal(new DateTimeOffset(2026, 12, 19, 0, 0, 0, TimeSpan.Zero), TemporalPhraseParser.Parse("this weekend", new DateTimeOffset(2026, 12, 19, 10, 0, 0, TimeSpan.Zero)).NormalizedDate);
 
         Assert.Equal(new DateOnly(2026, 12, 25), TemporalResolver.Resolve("next Friday", Now, Utc).StartsOn);
         Assert.Equal(new DateOnly(2026, 12, 28), TemporalResolver.Resolve("in two weeks", Now, Utc).StartsOn);

@@ -28,8 +28,8 @@ public static partial class TemporalPhraseParser
             "yesterday" => StartOfDay(now).AddDays(-1),
             "next week" => StartOfDay(now).AddDays(7),
             "next month" => StartOfDay(now).AddMonths(1),
-            "this weekend" => NextWeekday(now, "saturday"),
-            "next weekend" => NextWeekday(now, "saturday").AddDays(7),
+            "this weekend" => StartOfDay(now).AddDays(((int)DayOfWeek.Saturday - (int)now.DayOfWeek + 7) % 7),
+            "next weekend" => StartOfDay(now).AddDays(((int)DayOfWeek.Saturday - (int)now.DayOfWeek + 7) % 7).AddDays(7),
             var value when value.StartsWith("next ", StringComparison.OrdinalIgnoreCase) => FollowingWeekWeekday(now, value[5..]),
             var value => NextWeekday(now, value)
         };
