@@ -51,7 +51,7 @@ public sealed class TwitchAuthenticationService
     public async System.Threading.Tasks.Task<TwitchAuthStatus> LoadAsync(System.Threading.CancellationToken cancellationToken = default)
     {
         // Every public method that reads or replaces _tokens takes this gate, so a load, renewal,
-        // validation and disconnect never interleave; CompleteAsync and BeginAsync do not take it.
+        // validation and disconnect never interleave; BeginAsync and CompleteAsync's polling do not take it.
         await _gate.WaitAsync(cancellationToken);
         try
         {
@@ -292,19 +292,27 @@ public sealed class TwitchAuthenticationService
                 "Twitch did not accept that connection. Try again."));
         }
 
-        // The expiry is counted from this moment, e.g. a check at 12:00:00 reporting 14400 seconds
-        // left gives 16:00:00.
-        _lastValidatedAt = _clock.GetUtcNow();
-        var identified = tokens with
+        await _gate.WaitAsync(cancellationToken);
+        try
         {
-            UserId = validation.UserId,
-            Login = validation.Login,
-            Scopes = validation.Scopes,
-            ExpiresAt = _lastValidatedAt + validation.ExpiresIn
-        };
+            // The expiry is counted from this moment, e.g. a check at 12:00:00 reporting 14400 seconds
+            // left gives 16:00:00.
+            _lastValidatedAt = _clock.GetUtcNow();
+            var identified = tokens with
+            {
+                UserId = validation.UserId,
+                Login = validation.Login,
+                Scopes = validation.Scopes,
+                ExpiresAt = _lastValidatedAt + validation.ExpiresIn
+            };
 
-        await StoreAsync(identified, cancellationToken);
-        return Publish(Connected(identified));
+            await StoreAsync(identified, cancellationToken);
+            return Publish(Connected(identified));
+        }
+        finally
+        {
+            _gate.Release();
+        }
     }
 
     /// <summary>
