@@ -1,7 +1,7 @@
 using System.Globalization;
 using Beacon.Core;
 
-// Usage: dotnet run --project 002_Beacon/example -- "<chat line>" [time, e.g. 2026-12-14T18:00:00Z]
+// Usage: dotnet run --project Beacon.Core/example -- "<chat line>" [time, e.g. 2026-12-14T18:00:00Z]
 if (args.Length == 0)
 {
     Console.Error.WriteLine("usage: Beacon.Example \"<chat line>\" [time]");
