@@ -29,9 +29,9 @@ public static class AskCommunity
         int lim = topMatch.Success && int.TryParse(topMatch.Groups[1].Value, out var parsedLimit)
             ? Math.Clamp(parsedLimit, 1, MaxLimit)
             : mode is CommunityResultMode.MostQuery or CommunityResultMode.Top ? DefaultTopLimit : MaxLimit;
-        var laterLineupMatch = Regex.Match(q, @"\blast\s+(\d{1,3})\s+(?:lives?|streams?)\b");
-        int? lastLives = laterLineupMatch.Success && int.TryParse(laterLineupMatch.Groups[1].Value, out var parsedLaterLineup)
-            ? Math.Clamp(parsedLaterLineup, 1, MaxLimit)
+        var lastLivesMatch = Regex.Match(q, @"\blast\s+(\d{1,3})\s+(?:lives?|streams?)\b");
+        int? lastLives = lastLivesMatch.Success && int.TryParse(lastLivesMatch.Groups[1].Value, out var parsedLastLives)
+            ? Math.Clamp(parsedLastLives, 1, MaxLimit)
             : null;
         // "last live" with no number means only the most recent completed LIVE.
         if (q.Contains("last live") && lastLives is null) lastLives = 1;
@@ -48,10 +48,10 @@ public static class AskCommunity
         if (intent.Metric == CommunityQueryMetric.None) return new CommunityAnswer(false, "", "", [], new Dictionary<string,string>());
         if (intent.Metric == CommunityQueryMetric.WatchTime) return CommunityAnswer.UnsupportedWatchTime;
         if (intent.LastLives is null && intent.Period is null) return CommunityAnswer.Unsupported;
-        var laterLineupMatch = Regex.Match(Normalize(query), @"\bat least\s+(\d+)\s+times\b");
-        int laterMinimum = 0;
+        var timesMatch = Regex.Match(Normalize(query), @"\bat least\s+(\d+)\s+times\b");
+        int minimumTimes = 0;
         // A minimum over 100 or too large to parse makes the question unsupported.
-        if (laterLineupMatch.Success && (!int.TryParse(laterLineupMatch.Groups[1].Value, out laterMinimum) || laterMinimum > MaxLimit))
+        if (timesMatch.Success && (!int.TryParse(timesMatch.Groups[1].Value, out minimumTimes) || minimumTimes > MaxLimit))
             return CommunityAnswer.Unsupported;
         // Only LIVEs that had ended by now are counted, duplicate session ids keep their first
         // occurrence, and ordering by end then start gives the index order that the return and
@@ -106,7 +106,7 @@ public static class AskCommunity
             // seen in some LIVE; ties sort by display name ignoring case.
             var totals = history.ActivityCounts.Where(x => ids.Contains(x.SessionId) && x.Type == type && people.ContainsKey(x.ViewerId))
                 .GroupBy(x => x.ViewerId).Select(x => (Id: x.Key, Count: x.Sum(y => y.Count))).OrderByDescending(x => x.Count).ThenBy(Name, StringComparer.OrdinalIgnoreCase).ToArray();
-            if (laterLineupMatch.Success) totals = totals.Where(x => x.Count >= laterMinimum).ToArray();
+            if (timesMatch.Success) totals = totals.Where(x => x.Count >= minimumTimes).ToArray();
             var noun = intent.Metric switch
             {
                 CommunityQueryMetric.Comments => "comments",
@@ -153,7 +153,7 @@ public static class AskCommunity
                 if (!int.TryParse(ordinalMatch.Groups[1].Value, out var minimum) || minimum < 1 || minimum > selected.Length) return CommunityAnswer.Unsupported;
                 top = top.Where(x => x.Count >= minimum).ToArray();
             }
-            if (laterLineupMatch.Success) top = top.Where(x => x.Count >= laterMinimum).ToArray();
+            if (timesMatch.Success) top = top.Where(x => x.Count >= minimumTimes).ToArray();
             if (person is not null)
             {
                 var ids = ResolvePeople(person, people, history.Aliases).ToHashSet();

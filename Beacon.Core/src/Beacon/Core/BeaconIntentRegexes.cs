@@ -6,7 +6,7 @@ namespace Beacon.Core
     {
         public static readonly Regex ProbableQuestion = VerbQuestionRegex();
 
-        public static readonly Regex ProbableContentQuestion = WhQuestionRegex2();
+        public static readonly Regex ProbableContentQuestion = WhQuestionRegex();
 
         [GeneratedRegex(
             @"(?:^|[.?!]\s*)(?:(?:so|and|but|wait|ok|okay|hey|yo|also|hmm|oh|omg)\s+){0,2}" +
@@ -22,6 +22,6 @@ namespace Beacon.Core
             @"\b(?:what|when|why|who|whose|which)[’']?s\s+(\p{L}[\p{L}\p{N}_]*)\b",
             RegexOptions.IgnoreCase
         )]
-        private static partial Regex WhQuestionRegex2();
+        private static partial Regex WhQuestionRegex();
     }
 }

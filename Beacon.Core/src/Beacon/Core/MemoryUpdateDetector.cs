@@ -166,10 +166,10 @@ public static partial class MemoryUpdateDetector
 
         // Broad-location and travel records describe the same kind of thing, so two reports of
         // one place may revise each other across those two categories.
-        bool LooslyLocational(MemoryCategory c) => c is MemoryCategory.BroadLocation or MemoryCategory.Travel;
+        bool LooselyLocational(MemoryCategory c) => c is MemoryCategory.BroadLocation or MemoryCategory.Travel;
         // Both sides must be locational, so a travel candidate never revises a non-locational
         // record.
-        if (LooslyLocational(candidate) && LooslyLocational(stored))
+        if (LooselyLocational(candidate) && LooselyLocational(stored))
         {
             return true;
         }

@@ -3,7 +3,7 @@ namespace Beacon.Core;
 
 public sealed class ViewerHudController:IViewerHudController
 {
- private IViewerCardRelevanceRanker bpp;
+ private IViewerCardRelevanceRanker _ranker;
 
  private readonly List<ViewerProfile> _history;
 
@@ -13,7 +13,7 @@ public sealed class ViewerHudController:IViewerHudController
 
  public ViewerHudController(IViewerCardRelevanceRanker ranker)
  {
-  bpp=ranker;
+  _ranker=ranker;
   _history=[];
   _historyIndex=-1;
  }
@@ -109,7 +109,7 @@ public sealed class ViewerHudController:IViewerHudController
  {
   // Settings are normalized before the active preset is read from them. Ranking is done against
   // the current UTC time.
-  ViewerHudPresetService.Normalize(settings);var preset=ViewerHudPresetService.Active(settings);var ranked=bpp.Build(viewer,DateTimeOffset.UtcNow);
+  ViewerHudPresetService.Normalize(settings);var preset=ViewerHudPresetService.Active(settings);var ranked=_ranker.Build(viewer,DateTimeOffset.UtcNow);
   string state=viewer.IsFavorite?"Favorite / VIP":viewer.TotalSessionsSeen>=5?"Regular":viewer.TotalSessionsSeen>=2?"Returning viewer":"New viewer";
   // Initials come from the first letters of up to two words. RemoveEmptyEntries means x[0] always
   // exists. For "ana maria lopez" this gives "AM". If no words remain, "?" is used instead.

@@ -178,10 +178,10 @@ namespace ZalraRia.Beacon.Runtime
             }
 
             string searched = settings.Get(BeaconSettings.AutoJoin.Character);
-            var (names, sexes, selected) = BeaconMenu.Characters();
+            var (names, files, selected) = BeaconMenu.Characters();
             // A negative result means no character matched the configured name, and the countdown
             // is not started.
-            int picked = AutoJoinRules.PickCharacter(names, sexes, searched, selected);
+            int picked = AutoJoinRules.PickCharacter(names, files, searched, selected);
             if (picked < 0)
             {
                 log.Info(BeaconText.Format("autojoin_unknown_character", searched.Trim()));
