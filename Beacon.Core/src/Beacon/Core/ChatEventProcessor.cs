@@ -240,7 +240,7 @@ public sealed class ChatEventProcessor : IChatEventProcessor
             "Not attempted");
 
         var recall = isCreator ? null : _recall?.Recall(viewer, chatEvent, false);
-        var result = new ChatProcessingResult(
+        return new ChatProcessingResult(
             chatEvent,
             false,
             viewer,
@@ -253,7 +253,6 @@ public sealed class ChatEventProcessor : IChatEventProcessor
             diagnostics,
             recall,
             isCreator);
-        return result;
     }
 
     private bool IsDuplicate(Guid creatorId, Guid sessionId, ChatEvent chatEvent)

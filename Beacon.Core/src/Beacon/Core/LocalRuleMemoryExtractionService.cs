@@ -424,8 +424,7 @@ public sealed partial class LocalRuleMemoryExtractionService : IMemoryExtraction
     /// <summary>Normalized wording with setup discourse removed, for topic checks.</summary>
     internal static string ForMatching(string value)
     {
-        var normalized = StripDiscourse(Normalize(value));
-        return normalized;
+        return StripDiscourse(Normalize(value));
     }
 
     /// <summary>

@@ -361,9 +361,7 @@ public static partial class MemoryRecall
             return words;
         }
 
-        IReadOnlyList<string> filtered = words.Where(x => !names.Contains(Stem(x))).ToList();
-
-        return filtered;
+        return words.Where(x => !names.Contains(Stem(x))).ToList();
     }
 
     // When the question names its own member, a memory that also belongs to a rival

@@ -31,7 +31,7 @@ public sealed class ConnectionHealthTracker(TimeSpan? noRecentEventsAfter = null
     {
         // Any recorded event time ensures the count reads at least one, even if RecordEvent was
         // never called.
-        if (status.LastEventAt is { } evented)
+        if (status.LastEventAt is not null)
         {
             _events = Math.Max(1, _events);
         }

@@ -58,7 +58,7 @@ namespace ZalraRia.Beacon.Runtime
                 bool usable = !saving && !BeaconImportSecrets.Busy;
                 name?.SetUsable(usable); address?.SetUsable(usable); aliases?.SetUsable(usable);
                 password?.SetUsable(usable);
-                if (save != null) ((Selectable)save).interactable = usable;
+                if (save != null) save.interactable = usable;
             };
             dialog.Closed += Reset;
             // The fields are torn down with the dialog.
