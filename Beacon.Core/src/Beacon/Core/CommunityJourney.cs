@@ -76,8 +76,8 @@ public sealed class CommunityJourney
         {
             // Regular means seen in at least 5 of the last 20 ended sessions. Once the window is
             // full, each viewer from the session that just left it loses one from their count.
-            if (i >= 20)
-                foreach (var left in viewersPerSession[i - 20])
+            if (i >= CommunityBuilder.RegularLookbackSessions)
+                foreach (var left in viewersPerSession[i - CommunityBuilder.RegularLookbackSessions])
                 {
                     // The key is always present because this viewer was counted when that session
                     // entered the window. Counts reaching zero are removed, so the map holds only
@@ -91,14 +91,14 @@ public sealed class CommunityJourney
             {
                 int count = rolling.GetValueOrDefault(seen.ViewerId) + 1;
                 rolling[seen.ViewerId] = count;
-                if (count >= 5)
+                if (count >= CommunityBuilder.RegularMinimumSessions)
                     firstRegular.TryAdd(seen.ViewerId, Sessions[i].EndedAt);
             }
         }
 
         // Regular status is read from the final window. firstRegular keeps the first session end
         // at which the threshold was ever met, even if the viewer has since dropped out.
-        var currentRegular = rolling.Where(x => x.Value >= 5)
+        var currentRegular = rolling.Where(x => x.Value >= CommunityBuilder.RegularMinimumSessions)
             .Select(x => x.Key)
             .ToHashSet();
 

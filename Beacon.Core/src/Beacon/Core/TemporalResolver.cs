@@ -180,7 +180,7 @@ public static partial class TemporalResolver
         if (today <= endsOn) return TemporalRelevance.Today;
 
         // Up to seven days after the end is FollowUp; after that, Historical.
-        return today.DayNumber - endsOn.DayNumber <= 7
+        return today.DayNumber - endsOn.DayNumber <= FollowUpDays
             ? TemporalRelevance.FollowUp
             : TemporalRelevance.Historical;
     }
@@ -204,7 +204,7 @@ public static partial class TemporalResolver
         // returned.
         var lastYear = SafeDate(next.Year - 1, startsOn.Month, startsOn.Day);
         var lastEnd = lastYear.AddDays(length);
-        return lastEnd < today && today.DayNumber - lastEnd.DayNumber <= 7
+        return lastEnd < today && today.DayNumber - lastEnd.DayNumber <= FollowUpDays
             ? (lastYear, lastEnd)
             : (next, next.AddDays(length));
     }
@@ -357,14 +357,14 @@ public static partial class TemporalResolver
             var start = StartOfWeek(today);
             if (match.Groups["next"].Success) start = start.AddDays(7);
             // "this week" is less certain than "next week" and so gets a lower confidence.
-            return Span(start, start.AddDays(6), OccurrencePrecision.Week, match.Groups["next"].Success ? 1.0 : 0.8);
+            return Span(start, start.AddDays(6), OccurrencePrecision.Week, match.Groups["next"].Success ? 1.0 : UncertainConfidence);
         }),
 
         (MonthSpanRegex, (match, today) =>
         {
             var month = new DateOnly(today.Year, today.Month, 1);
             if (match.Groups["next"].Success) month = month.AddMonths(1);
-            return Span(month, month.AddMonths(1).AddDays(-1), OccurrencePrecision.Month, match.Groups["next"].Success ? 1.0 : 0.8);
+            return Span(month, month.AddMonths(1).AddDays(-1), OccurrencePrecision.Month, match.Groups["next"].Success ? 1.0 : UncertainConfidence);
         }),
 
         (NextWeekdayRegex, (match, today) =>
