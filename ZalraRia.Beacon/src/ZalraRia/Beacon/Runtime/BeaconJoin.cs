@@ -87,7 +87,7 @@ namespace ZalraRia.Beacon.Runtime
             if (FejdStartup.ServerPassword != null)
             {
                 // Beacon cannot release a launch password, and must not
-                // record it as the server's secret (Spec 6.4.2).
+                // record it as the server's secret.
                 suppressCapture = true;
                 return;
             }

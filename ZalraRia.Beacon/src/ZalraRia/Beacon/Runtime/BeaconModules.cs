@@ -8,8 +8,7 @@ using ZalraRia.Cyribex.Crucible;
 namespace ZalraRia.Beacon.Runtime
 {
     /// <summary>
-    /// Publishes every optional module's decision to Crucible (Spec 10.7,
-    /// slice 9).
+    /// Publishes every optional module's decision to Crucible.
     /// </summary>
     public static class BeaconModules
     {
@@ -56,7 +55,7 @@ namespace ZalraRia.Beacon.Runtime
 
         /// <summary>
         /// Reports each module that steps aside to Crucible once per
-        /// Crucible session generation (Spec 10.7).
+        /// Crucible session generation.
         /// </summary>
         public static void Tick(CyribexLog log)
         {

@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace ZalraRia.Beacon.Runtime
 {
-    /// <summary>Beacon's player-facing strings (Spec 10.8).</summary>
+    /// <summary>Beacon's player-facing strings.</summary>
     public static class BeaconText
     {
         public static ProductTranslations Translations { get; private set; }
