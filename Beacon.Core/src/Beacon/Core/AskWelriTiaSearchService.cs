@@ -14,6 +14,10 @@ public sealed partial class AskWelriTiaSearchService
         "know","remember","coming","com","up","new","his","hi","her","hers","he","she","mention","ask"
     };
 
+    // Query and name words come stemmed from Words(), so each stop word is matched as written and
+    // as Stem leaves it ("does" becomes "doe").
+    private static readonly HashSet<string> StopWordForms = new(StopWords.Concat(StopWords.Select(Stem)), StringComparer.Ordinal);
+
     private static readonly HashSet<string> GenericConcepts = new(StringComparer.Ordinal)
     {
         "work","move","play","name","birthday","dog","cat","trip","school","pet"
@@ -71,7 +75,7 @@ public sealed partial class AskWelriTiaSearchService
             : null;
         // Month and "soon/next" words are handled by the date filters, so they are removed from
         // the terms that must appear in the memory text.
-        var terms = queryWords.Where(x => !StopWords.Contains(x) && !StopWords.Any(s => Stem(s) == x) && !nameWords.Contains(x)
+        var terms = queryWords.Where(x => !StopWordForms.Contains(x) && !nameWords.Contains(x)
             && (month is null || MonthNumber(x) is null)
             && (!wantsUpcomingBirthday || !IsUpcomingTerm(x))).Distinct().ToList();
         // A named viewer with no other terms, or a "tell me about" question, returns all of that
@@ -222,7 +226,7 @@ public sealed partial class AskWelriTiaSearchService
             var words = Words(candidate!);
             // Names made only of stop words, such as "hi", are skipped; they would match almost
             // any question.
-            if (words.Count == 0 || words.All(x => StopWords.Contains(x) || StopWords.Any(s => Stem(s) == x))) continue;
+            if (words.Count == 0 || words.All(StopWordForms.Contains)) continue;
             var phrase = string.Join(' ', words);
             if (!fuzzy && normalizedQuery.Contains(" " + phrase + " ", StringComparison.Ordinal))
                 return new NamedViewer(viewer, words);
