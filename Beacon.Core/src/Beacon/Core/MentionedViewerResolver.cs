@@ -477,12 +477,7 @@ public static partial class MentionedViewerResolver
             var character = value[index];
             // A surrogate pair is taken as one character so that styled supplementary letters fold.
             var text = char.IsSurrogatePair(value, index) ? value.Substring(index++, 2) : character.ToString();
-            var styled = text.Length == 2
-                ? !string.Equals(
-                    text.Normalize(NormalizationForm.FormKD),
-                    text.Normalize(NormalizationForm.FormD),
-                    StringComparison.Ordinal)
-                : IsStyled(character);
+            var styled = IsStyled(text);
             if (previousStyled is { } previous && previous != styled)
                 builder.Append(' ');
             previousStyled = styled;
@@ -512,14 +507,14 @@ public static partial class MentionedViewerResolver
 
     private static IEnumerable<char> Single(char character) { yield return character; }
 
-    private static bool IsStyled(char character) =>
-        // Only non-ASCII, non-surrogate characters whose compatibility decomposition
-        // differs from their canonical decomposition count as styled.
-        character >= 0x80
-        && !char.IsSurrogate(character)
+    private static bool IsStyled(string text) =>
+        // Only non-ASCII characters (a surrogate pair, not a lone surrogate) whose compatibility
+        // decomposition differs from their canonical decomposition count as styled.
+        text[0] >= 0x80
+        && (text.Length == 2 || !char.IsSurrogate(text[0]))
         && !string.Equals(
-            character.ToString().Normalize(NormalizationForm.FormKD),
-            character.ToString().Normalize(NormalizationForm.FormD),
+            text.Normalize(NormalizationForm.FormKD),
+            text.Normalize(NormalizationForm.FormD),
             StringComparison.Ordinal);
 
     /// <summary>
