@@ -28,8 +28,8 @@ public static partial class TemporalPhraseParser
             "yesterday" => StartOfDay(now).AddDays(-1),
             "next week" => StartOfDay(now).AddDays(7),
             "next month" => StartOfDay(now).AddMonths(1),
-            "this weekend" => StartOfDay(now).AddDays(((int)DayOfWeek.Saturday - (int)now.DayOfWeek + 7) % 7),
-            "next weekend" => StartOfDay(now).AddDays(((int)DayOfWeek.Saturday - (int)now.DayOfWeek + 7) % 7).AddDays(7),
+            "this weekend" => ComingSaturday(now),
+            "next weekend" => ComingSaturday(now).AddDays(7),
             var value when value.StartsWith("next ", StringComparison.OrdinalIgnoreCase) => FollowingWeekWeekday(now, value[5..]),
             var value => NextWeekday(now, value)
         };
@@ -54,6 +54,12 @@ public static partial class TemporalPhraseParser
 
         return StartOfDay(now).AddDays(distance);
     }
+
+    /// <summary>
+    /// The Saturday of this weekend: today when today is Saturday, otherwise the next one.
+    /// </summary>
+    private static DateTimeOffset ComingSaturday(DateTimeOffset now) =>
+        StartOfDay(now).AddDays(((int)DayOfWeek.Saturday - (int)now.DayOfWeek + 7) % 7);
 
     private static DateTimeOffset FollowingWeekWeekday(DateTimeOffset now, string name)
     {
