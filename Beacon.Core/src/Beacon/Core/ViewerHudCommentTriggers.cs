@@ -12,13 +12,13 @@ public static class ViewerHudCommentTriggers
         var changed = false;
         if (settings.ReturningViewerComment)
         {
-            settings.EveryNewCommenter = true;
+            settings.FirstCommentOfSession = true;
             settings.ReturningViewerComment = false;
             changed = true;
         }
         if (settings.NewViewerComment)
         {
-            settings.FirstCommentOfSession = true;
+            settings.EveryNewCommenter = true;
             settings.NewViewerComment = false;
             changed = true;
         }

@@ -23,7 +23,9 @@ public static partial class TriageService
     public static TriageResult Classify(string rawText)
     {
         var text = Normalize(rawText);
-        if (RelocationIntentRegex().IsMatch(text))
+        // Staying somewhere for a set time is a trip, not a move.
+        if (RelocationIntentRegex().IsMatch(text) &&
+            !(text.Contains("staying", StringComparison.OrdinalIgnoreCase) && DurationPhraseRegex().IsMatch(text)))
             return TriageResult.NextMonth;
 
         if (DurationPhraseRegex().IsMatch(text))
